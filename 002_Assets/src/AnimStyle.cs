@@ -1,0 +1,5 @@
+public enum AnimStyle
+{
+	ONE_TIME,
+	LOOP
+}

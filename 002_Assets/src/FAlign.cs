@@ -1,0 +1,8 @@
+public enum FAlign
+{
+	LEFT,
+	RIGHT,
+	TOP,
+	BOTTOM,
+	CENTER
+}

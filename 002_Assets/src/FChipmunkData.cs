@@ -1,0 +1,5 @@
+public struct FChipmunkData
+{
+	public int bodyId;
+	public bool rotateVisualsToMachChipmunkBody;
+}

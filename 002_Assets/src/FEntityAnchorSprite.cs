@@ -1,0 +1,5 @@
+public struct FEntityAnchorSprite
+{
+	public int anchorId;
+	public FSpriteEngine engine;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public struct FSpriteTween
+{
+	public int tweenId; // id of the tween in the tweenList
+	public TweenProperty property; // which property of the sprite is the tween applied to
+	public bool removeSpriteAfterTween;
+}

@@ -1,0 +1,7 @@
+public enum GearType
+{
+	CONSUMABLE = 0,
+	PERSISTENT,
+	SELECTABLE,
+	COINS
+}

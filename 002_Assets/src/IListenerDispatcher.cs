@@ -1,0 +1,4 @@
+public interface IListenerDispatcher
+{
+	void handleEvent(int _index);
+}

@@ -1,0 +1,9 @@
+public enum InfoConsoleCategory{
+    Error,
+    Warning,
+    Debug,
+    SystemInfos,
+    Achievements,
+    LeaderBoards,
+    Trackings
+}

@@ -1,0 +1,6 @@
+public struct Mission
+{
+	public MissionType type;
+	public string[] param;
+	public bool completed;
+}
