@@ -3,8 +3,8 @@
 // - each MD_HIT_X is followed by its plural, its burning form and its plural burning form
 //   (Missions.getHitMissionStringId adds 1 for a count other than 1 and 2 for burning);
 // - each MD_COLLECT_X is followed by its plural (Missions.getCollectMissionStringId adds 1);
-// - SOLAR_SYSTEM_1 .. SOLAR_SYSTEM_12 are 109 .. 120 (SolarSystems casts (StringID)(109 + i)),
-//   so exactly 109 keys come before them.
+// - SOLAR_SYSTEM_1 .. SOLAR_SYSTEM_12 are 109 .. 120 (SolarSystems casts (StringID)(109 + i)):
+//   SOLAR_SYSTEM_1 is 109 explicitly, with fewer keys before it, so no value repeats.
 // Keys built at run time: PLANET_<name of a level file's planet, upper case>,
 // IGS_ITEM_<ConsumableItemId>_DESCRIPTION, the missions' DescriptionKey (MD_CUSTOM_*)
 // and the level files' NameString property.
@@ -12,43 +12,17 @@ public enum StringID
 {
 	// General
 	OK = 0,
-	CANCEL,
-	YES,
-	NO,
 	EXIT,
 	EXIT_CONFIRMATION_TEXT,
 	RESUME,
 	RETRY,
 	MENU,
-	BACK,
-	PLAY,
 	PAUSE,
-	OPTIONS,
-	SOUND,
-	MUSIC,
-	ON,
-	OFF,
-	INFO,
-	CREDITS,
-	LOADING,
-	NEWS,
-	ACHIEVEMENTS,
-	LEADERBOARDS,
-	ACHIEVEMENT_UNLOCKED,
-	CONTROLLER_HELP,
 	REQUIRED,
-	LOCKED,
-	MISSION,
 	MISSION_COMPLETE,
 	MISSION_FAILED,
-	MISSION_LOCKED,
-	BEST_TIME,
-	TIME,
-	DISTANCE,
-	SPEED,
 	COINS,
 	COINS_EARNED,
-	STARS,
 
 	// Shop
 	SHOP_POWERUP,
@@ -57,7 +31,6 @@ public enum StringID
 	SHOP_UPGRADE_BUY_BUTTON,
 
 	// Parental lock
-	PARENTAL_LOCK,
 	PARENTAL_LOCK_INFOS,
 	PARENTAL_LOCK_QUESTION,
 
@@ -146,26 +119,14 @@ public enum StringID
 	// More menu and shop text
 	NEXT,
 	SOLAR_SYSTEM_UNLOCKED,
-	NOT_ENOUGH_STARS,
-	NO_INTERNET,
-	THANKS_FOR_PLAYING,
-	TAP_TO_CONTINUE,
-	SHOP,
 	SHOP_UPGRADES,
 	SHOP_GEAR,
 	SHOP_HATS,
-	SHOP_BOOSTS,
 	SHOP_COINS,
-	SHOP_BUY,
-	SHOP_SELECT,
-	SHOP_SELECTED,
 	SHOP_MAX_LEVEL,
-	SHOP_NOT_ENOUGH_COINS,
 	SHOP_PURCHASE_FAILED,
 	SHOP_BAT,
 	SHOP_JETPACK,
-	REFILL_FUEL,
-	REFILL_FUEL_QUESTION,
 
 	// Planets: "PLANET_" + the level files' planet name in upper case
 	PLANET_SUN,
@@ -189,7 +150,6 @@ public enum StringID
 	PLANET_RHEA,
 	PLANET_URANUS,
 	PLANET_MIRANDA,
-	PLANET_TITANIA,
 	PLANET_NEPTUNE,
 	PLANET_TRITON,
 	PLANET_PLUTO,

@@ -15,43 +15,17 @@ public static partial class StringTable
 
 		// General
 		Row(StringID.OK, "OK", "OK", "OK", "OK", "Aceptar", "OK", "확인", "OK", "ОК", "确定");
-		Row(StringID.CANCEL, "Cancel", "Annuler", "Annulla", "Abbrechen", "Cancelar", "Cancelar", "취소", "キャンセル", "Отмена", "取消");
-		Row(StringID.YES, "Yes", "Oui", "Sì", "Ja", "Sí", "Sim", "예", "はい", "Да", "是");
-		Row(StringID.NO, "No", "Non", "No", "Nein", "No", "Não", "아니요", "いいえ", "Нет", "否");
 		Row(StringID.EXIT, "Exit", "Quitter", "Esci", "Beenden", "Salir", "Sair", "종료", "終了", "Выход", "退出");
 		Row(StringID.EXIT_CONFIRMATION_TEXT, "Do you really want to quit the game?", "Veux-tu vraiment quitter le jeu ?", "Vuoi davvero uscire dal gioco?", "Willst du das Spiel wirklich beenden?", "¿Seguro que quieres salir del juego?", "Quer mesmo sair do jogo?", "정말 게임을 종료할까요?", "本当にゲームを終了しますか？", "Вы действительно хотите выйти из игры?", "确定要退出游戏吗？");
 		Row(StringID.RESUME, "Resume", "Reprendre", "Riprendi", "Weiter", "Continuar", "Continuar", "계속하기", "再開", "Продолжить", "继续");
 		Row(StringID.RETRY, "Retry", "Réessayer", "Riprova", "Nochmal", "Reintentar", "Tentar de novo", "다시 하기", "リトライ", "Заново", "重试");
 		Row(StringID.MENU, "Menu", "Menu", "Menu", "Menü", "Menú", "Menu", "메뉴", "メニュー", "Меню", "菜单");
-		Row(StringID.BACK, "Back", "Retour", "Indietro", "Zurück", "Atrás", "Voltar", "뒤로", "戻る", "Назад", "返回");
-		Row(StringID.PLAY, "Play", "Jouer", "Gioca", "Spielen", "Jugar", "Jogar", "플레이", "プレイ", "Играть", "开始");
 		Row(StringID.PAUSE, "Pause", "Pause", "Pausa", "Pause", "Pausa", "Pausa", "일시정지", "ポーズ", "Пауза", "暂停");
-		Row(StringID.OPTIONS, "Options", "Options", "Opzioni", "Optionen", "Opciones", "Opções", "옵션", "オプション", "Настройки", "选项");
-		Row(StringID.SOUND, "Sound effects", "Effets sonores", "Effetti sonori", "Soundeffekte", "Efectos de sonido", "Efeitos sonoros", "효과음", "効果音", "Звуки", "音效");
-		Row(StringID.MUSIC, "Music", "Musique", "Musica", "Musik", "Música", "Música", "음악", "音楽", "Музыка", "音乐");
-		Row(StringID.ON, "On", "Activé", "Attivo", "An", "Activado", "Ligado", "켜짐", "オン", "Вкл.", "开");
-		Row(StringID.OFF, "Off", "Désactivé", "Disattivo", "Aus", "Desactivado", "Desligado", "꺼짐", "オフ", "Выкл.", "关");
-		Row(StringID.INFO, "Info", "Infos", "Info", "Info", "Info", "Info", "정보", "情報", "Инфо", "信息");
-		Row(StringID.CREDITS, "Credits", "Crédits", "Riconoscimenti", "Mitwirkende", "Créditos", "Créditos", "크레딧", "クレジット", "Авторы", "制作人员");
-		Row(StringID.LOADING, "Loading...", "Chargement...", "Caricamento...", "Wird geladen...", "Cargando...", "Carregando...", "로딩 중...", "読み込み中...", "Загрузка...", "加载中...");
-		Row(StringID.NEWS, "News", "Actus", "Novità", "Neuigkeiten", "Noticias", "Novidades", "소식", "ニュース", "Новости", "新闻");
-		Row(StringID.ACHIEVEMENTS, "Achievements", "Succès", "Obiettivi", "Erfolge", "Logros", "Conquistas", "업적", "実績", "Достижения", "成就");
-		Row(StringID.LEADERBOARDS, "Leaderboards", "Classements", "Classifiche", "Bestenlisten", "Clasificaciones", "Placares", "순위표", "ランキング", "Рейтинги", "排行榜");
-		Row(StringID.ACHIEVEMENT_UNLOCKED, "Achievement unlocked!", "Succès débloqué !", "Obiettivo sbloccato!", "Erfolg freigeschaltet!", "¡Logro desbloqueado!", "Conquista desbloqueada!", "업적 달성!", "実績解除！", "Достижение получено!", "成就解锁！");
-		Row(StringID.CONTROLLER_HELP, "Controller help", "Aide manette", "Aiuto controller", "Controller-Hilfe", "Ayuda del mando", "Ajuda do controle", "컨트롤러 도움말", "コントローラーヘルプ", "Управление", "手柄帮助");
 		Row(StringID.REQUIRED, "required", "requises", "richieste", "benötigt", "necesarias", "necessárias", "개 필요", "個必要", "нужно", "颗星解锁");
-		Row(StringID.LOCKED, "Locked", "Verrouillé", "Bloccato", "Gesperrt", "Bloqueado", "Bloqueado", "잠김", "ロック中", "Закрыто", "未解锁");
-		Row(StringID.MISSION, "Mission %x", "Mission %x", "Missione %x", "Mission %x", "Misión %x", "Missão %x", "미션 %x", "ミッション %x", "Миссия %x", "任务 %x");
 		Row(StringID.MISSION_COMPLETE, "Mission complete!", "Mission accomplie !", "Missione compiuta!", "Mission erfüllt!", "¡Misión cumplida!", "Missão cumprida!", "미션 완료!", "ミッション成功！", "Миссия выполнена!", "任务完成！");
 		Row(StringID.MISSION_FAILED, "Mission failed", "Mission échouée", "Missione fallita", "Mission gescheitert", "Misión fallida", "Missão fracassada", "미션 실패", "ミッション失敗", "Миссия провалена", "任务失败");
-		Row(StringID.MISSION_LOCKED, "Win a star in the previous mission first", "Gagne d'abord une étoile dans la mission précédente", "Prima vinci una stella nella missione precedente", "Hol dir erst einen Stern in der vorherigen Mission", "Primero gana una estrella en la misión anterior", "Primeiro ganhe uma estrela na missão anterior", "먼저 이전 미션에서 별을 획득하세요", "先に前のミッションで星を獲得しよう", "Сначала получите звезду в предыдущей миссии", "请先在上一个任务中获得一颗星");
-		Row(StringID.BEST_TIME, "Best time: %x", "Meilleur temps : %x", "Tempo migliore: %x", "Bestzeit: %x", "Mejor tiempo: %x", "Melhor tempo: %x", "최고 기록: %x", "ベストタイム: %x", "Лучшее время: %x", "最佳时间：%x");
-		Row(StringID.TIME, "Time", "Temps", "Tempo", "Zeit", "Tiempo", "Tempo", "시간", "タイム", "Время", "时间");
-		Row(StringID.DISTANCE, "Distance", "Distance", "Distanza", "Distanz", "Distancia", "Distância", "거리", "距離", "Расстояние", "距离");
-		Row(StringID.SPEED, "Speed", "Vitesse", "Velocità", "Geschwindigkeit", "Velocidad", "Velocidade", "속도", "スピード", "Скорость", "速度");
 		Row(StringID.COINS, "Coins", "Pièces", "Monete", "Münzen", "Monedas", "Moedas", "코인", "コイン", "Монеты", "金币");
 		Row(StringID.COINS_EARNED, "+%x coins", "+%x pièces", "+%x monete", "+%x Münzen", "+%x monedas", "+%x moedas", "+%x 코인", "+%x コイン", "+%x монет", "+%x 金币");
-		Row(StringID.STARS, "Stars", "Étoiles", "Stelle", "Sterne", "Estrellas", "Estrelas", "별", "スター", "Звёзды", "星星");
 
 		// Shop
 		Row(StringID.SHOP_POWERUP, "Power up!", "Boosté !", "Potenziato!", "Aufgeladen!", "¡Potenciado!", "Turbinado!", "파워 업!", "パワーアップ！", "Усилено!", "能力提升！");
@@ -60,7 +34,6 @@ public static partial class StringTable
 		Row(StringID.SHOP_UPGRADE_BUY_BUTTON, "Upgrade", "Améliorer", "Potenzia", "Verbessern", "Mejorar", "Melhorar", "업그레이드", "強化", "Улучшить", "升级");
 
 		// Parental lock
-		Row(StringID.PARENTAL_LOCK, "Parental lock", "Contrôle parental", "Filtro famiglia", "Kindersicherung", "Control parental", "Controle dos pais", "자녀 보호", "ペアレンタルロック", "Родительский контроль", "家长控制");
 		Row(StringID.PARENTAL_LOCK_INFOS, "Ask a grown-up to answer this question.", "Demande à un adulte de répondre à cette question.", "Chiedi a un adulto di rispondere a questa domanda.", "Bitte einen Erwachsenen, diese Frage zu beantworten.", "Pide a un adulto que responda a esta pregunta.", "Peça a um adulto para responder a esta pergunta.", "어른에게 이 질문에 답해 달라고 하세요.", "大人の人にこの質問に答えてもらってね。", "Попросите взрослого ответить на этот вопрос.", "请让家长回答这个问题。");
 		Row(StringID.PARENTAL_LOCK_QUESTION, "How much is %x + %y?", "Combien font %x + %y ?", "Quanto fa %x + %y?", "Wie viel ist %x + %y?", "¿Cuánto es %x + %y?", "Quanto é %x + %y?", "%x + %y = ?", "%x + %y はいくつ？", "Сколько будет %x + %y?", "%x + %y 等于多少？");
 
@@ -149,26 +122,14 @@ public static partial class StringTable
 		// More menu and shop text
 		Row(StringID.NEXT, "Next", "Suivant", "Avanti", "Weiter", "Siguiente", "Próximo", "다음", "次へ", "Далее", "下一个");
 		Row(StringID.SOLAR_SYSTEM_UNLOCKED, "New solar system unlocked: %x!", "Nouveau système solaire débloqué : %x !", "Nuovo sistema solare sbloccato: %x!", "Neues Sonnensystem freigeschaltet: %x!", "¡Nuevo sistema solar desbloqueado: %x!", "Novo sistema solar desbloqueado: %x!", "새 태양계 해금: %x!", "新しい太陽系が解放された：%x！", "Открыта новая система: %x!", "新星系已解锁：%x！");
-		Row(StringID.NOT_ENOUGH_STARS, "You need %x stars to unlock this system", "Il te faut %x étoiles pour débloquer ce système", "Servono %x stelle per sbloccare questo sistema", "Du brauchst %x Sterne, um dieses System freizuschalten", "Necesitas %x estrellas para desbloquear este sistema", "Você precisa de %x estrelas para desbloquear este sistema", "이 태양계를 열려면 별 %x개가 필요합니다", "この星系を解放するにはスターが%x個必要です", "Нужно звёзд, чтобы открыть эту систему: %x", "需要 %x 颗星才能解锁该星系");
-		Row(StringID.NO_INTERNET, "No internet connection", "Pas de connexion Internet", "Nessuna connessione a Internet", "Keine Internetverbindung", "Sin conexión a Internet", "Sem conexão com a internet", "인터넷 연결 없음", "インターネットに接続されていません", "Нет подключения к интернету", "无网络连接");
-		Row(StringID.THANKS_FOR_PLAYING, "Thanks for playing!", "Merci d'avoir joué !", "Grazie per aver giocato!", "Danke fürs Spielen!", "¡Gracias por jugar!", "Obrigado por jogar!", "플레이해 주셔서 감사합니다!", "プレイしてくれてありがとう！", "Спасибо за игру!", "感谢游玩！");
-		Row(StringID.TAP_TO_CONTINUE, "Tap to continue", "Touche pour continuer", "Tocca per continuare", "Tippen zum Fortfahren", "Toca para continuar", "Toque para continuar", "터치하여 계속", "タップして続ける", "Коснитесь, чтобы продолжить", "点击继续");
-		Row(StringID.SHOP, "Shop", "Boutique", "Negozio", "Shop", "Tienda", "Loja", "상점", "ショップ", "Магазин", "商店");
 		Row(StringID.SHOP_UPGRADES, "Upgrades", "Améliorations", "Miglioramenti", "Upgrades", "Mejoras", "Melhorias", "업그레이드", "アップグレード", "Улучшения", "升级");
 		Row(StringID.SHOP_GEAR, "Gear", "Équipement", "Equipaggiamento", "Ausrüstung", "Equipo", "Equipamento", "장비", "装備", "Снаряжение", "装备");
 		Row(StringID.SHOP_HATS, "Hats", "Chapeaux", "Cappelli", "Hüte", "Sombreros", "Chapéus", "모자", "帽子", "Шапки", "帽子");
-		Row(StringID.SHOP_BOOSTS, "Boosts", "Bonus", "Potenziamenti", "Boosts", "Potenciadores", "Bônus", "부스트", "ブースト", "Бонусы", "强化道具");
 		Row(StringID.SHOP_COINS, "Coins", "Pièces", "Monete", "Münzen", "Monedas", "Moedas", "코인", "コイン", "Монеты", "金币");
-		Row(StringID.SHOP_BUY, "Buy", "Acheter", "Compra", "Kaufen", "Comprar", "Comprar", "구매", "購入", "Купить", "购买");
-		Row(StringID.SHOP_SELECT, "Select", "Choisir", "Scegli", "Wählen", "Elegir", "Escolher", "선택", "選択", "Выбрать", "选择");
-		Row(StringID.SHOP_SELECTED, "Selected", "Choisi", "Scelto", "Gewählt", "Elegido", "Escolhido", "선택됨", "選択中", "Выбрано", "已选择");
 		Row(StringID.SHOP_MAX_LEVEL, "Max level", "Niveau max", "Livello max", "Max. Stufe", "Nivel máx.", "Nível máx.", "최대 레벨", "最大レベル", "Макс. уровень", "满级");
-		Row(StringID.SHOP_NOT_ENOUGH_COINS, "Not enough coins!", "Pas assez de pièces !", "Monete insufficienti!", "Nicht genug Münzen!", "¡No tienes suficientes monedas!", "Moedas insuficientes!", "코인이 부족합니다!", "コインが足りません！", "Недостаточно монет!", "金币不足！");
 		Row(StringID.SHOP_PURCHASE_FAILED, "The purchase could not be completed.", "L'achat n'a pas pu aboutir.", "Impossibile completare l'acquisto.", "Der Kauf konnte nicht abgeschlossen werden.", "No se pudo completar la compra.", "Não foi possível concluir a compra.", "구매를 완료할 수 없습니다.", "購入を完了できませんでした。", "Не удалось завершить покупку.", "无法完成购买。");
 		Row(StringID.SHOP_BAT, "Bat", "Batte", "Mazza", "Schläger", "Bate", "Taco", "배트", "バット", "Бита", "球棒");
 		Row(StringID.SHOP_JETPACK, "Jetpack", "Jetpack", "Jetpack", "Jetpack", "Jetpack", "Jetpack", "제트팩", "ジェットパック", "Ранец", "喷气背包");
-		Row(StringID.REFILL_FUEL, "Refill fuel", "Faire le plein", "Fai il pieno", "Auftanken", "Recargar combustible", "Reabastecer", "연료 충전", "燃料補給", "Заправиться", "补充燃料");
-		Row(StringID.REFILL_FUEL_QUESTION, "Refill your jetpack for %x coins?", "Faire le plein du jetpack pour %x pièces ?", "Fare il pieno al jetpack per %x monete?", "Jetpack für %x Münzen auftanken?", "¿Recargar el jetpack por %x monedas?", "Reabastecer o jetpack por %x moedas?", "코인 %x개로 제트팩을 충전할까요?", "%xコインでジェットパックに燃料を補給しますか？", "Заправить ранец? Цена в монетах: %x", "花费 %x 金币为喷气背包补充燃料？");
 
 		// Planets
 		Row(StringID.PLANET_SUN, "Sun", "Soleil", "Sole", "Sonne", "Sol", "Sol", "태양", "太陽", "Солнце", "太阳");
@@ -192,7 +153,6 @@ public static partial class StringTable
 		Row(StringID.PLANET_RHEA, "Rhea", "Rhéa", "Rea", "Rhea", "Rea", "Reia", "레아", "レア", "Рея", "土卫五");
 		Row(StringID.PLANET_URANUS, "Uranus", "Uranus", "Urano", "Uranus", "Urano", "Urano", "천왕성", "天王星", "Уран", "天王星");
 		Row(StringID.PLANET_MIRANDA, "Miranda", "Miranda", "Miranda", "Miranda", "Miranda", "Miranda", "미란다", "ミランダ", "Миранда", "天卫五");
-		Row(StringID.PLANET_TITANIA, "Titania", "Titania", "Titania", "Titania", "Titania", "Titânia", "티타니아", "チタニア", "Титания", "天卫三");
 		Row(StringID.PLANET_NEPTUNE, "Neptune", "Neptune", "Nettuno", "Neptun", "Neptuno", "Netuno", "해왕성", "海王星", "Нептун", "海王星");
 		Row(StringID.PLANET_TRITON, "Triton", "Triton", "Tritone", "Triton", "Tritón", "Tritão", "트리톤", "トリトン", "Тритон", "海卫一");
 		Row(StringID.PLANET_PLUTO, "Pluto", "Pluton", "Plutone", "Pluto", "Plutón", "Plutão", "명왕성", "冥王星", "Плутон", "冥王星");

@@ -85,7 +85,7 @@ public class SummaryState : State
 		}
 
 		Vector2 countersPos = new Vector2(-halfW + 30f * gs, 10f * gs);
-		m_rewardCounter = new AnimatedTextCounter(countersPos, Strings.get(StringID.STARS).ToUpper(), 0, m_reward + m_bonus, 0.5f, 1f, 1f, 0f, m_scene.m_uiEntityEngine, m_scene.m_uiSpriteEngine, Main.m_fontEngineSmall, false);
+		m_rewardCounter = new AnimatedTextCounter(countersPos, Strings.get(StringID.COINS).ToUpper(), 0, m_reward + m_bonus, 0.5f, 1f, 1f, 0f, m_scene.m_uiEntityEngine, m_scene.m_uiSpriteEngine, Main.m_fontEngineSmall, false);
 		m_collectedCounter = new AnimatedTextCounter(countersPos + new Vector2(0f, -25f * gs), Strings.get(StringID.COINS).ToUpper(), 0, m_collectedCoins, 0.5f, 2f, 1.5f, 0f, m_scene.m_uiEntityEngine, m_scene.m_uiSpriteEngine, Main.m_fontEngineSmall, false);
 		m_totalId = Main.m_fontEngineSmall.createString(Strings.get(StringID.COINS_EARNED).Replace("%x", (m_reward + m_bonus + m_collectedCoins).ToString()), countersPos + new Vector2(0f, -55f * gs), 0.9f * gs, FAlign.LEFT, FAlign.CENTER);
 		Main.m_fontEngineSmall.setStringColor(m_totalId, Colors.coinCounterText);
