@@ -43,6 +43,8 @@ public abstract class GameTest : PlayerTest
 	{
 		Screen.width = 1280;
 		Screen.height = 720;
+		// The game's statics outlive a test: each test starts as a fresh launch, whose splash sets up the SDK.
+		Config.mobileSDKInitialized = false;
 		Host.Start("Game");
 	}
 
@@ -102,11 +104,12 @@ public static class Ui
 // A mission entered from the title screen, as the mission grid does, and played through the HUD.
 public abstract class MissionTest : GameTest
 {
-	// A flight offers its speeds and distances to the leaderboards, and boosts stay bought: neither must go with the
-	// next test.
+	// A flight offers its speeds and distances to the leaderboards, keeps the session's top speed, and boosts stay
+	// bought: none must go with the next test.
 	public override void Dispose()
 	{
 		typeof(LeaderBoardManager).GetField("s_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		typeof(FlyingRabbid).GetField("s_highestSpeed", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0f);
 		ItemManager.Instance.OnGameStarting();
 		base.Dispose();
 	}

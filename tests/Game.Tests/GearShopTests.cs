@@ -38,21 +38,26 @@ public class GearShopTests : GameTest
 		TapButton(GearShop.m_upgradeBat.m_button);
 		Assert.Equal(0, RabbidItems.getBatItemLevel(false));
 
+		// one level a purchase, at the price of the item reached; the first one reaches NEW_BAT
 		Options.s_coins = 60;
 		TapButton(GearShop.m_upgradeBat.m_button);
-		Assert.Equal(1, RabbidItems.getBatItemLevel(false));
-		Assert.Equal(Config.batItemSteps[1], Options.stat_powerLevel);
+		Assert.Equal(2, Options.stat_powerLevel);
+		Assert.Equal(0, RabbidItems.getBatItemLevel(false));
 		Assert.Equal(60 - Config.batUpgradePrize[0], Options.s_coins);
 		Assert.Equal(Options.stat_powerLevel, PlayerPrefs.GetInt("options_powerLevel"));
-		Assert.Equal(GearId.GEAR_BAT + 1, RabbidItems.getPlayerSelectedBat());
+		RunFrames(70);
+		Assert.Equal(1, PlayerPrefs.GetInt("achievement_NEW_BAT"));
 
-		// the first solar system stops at its maximum bat level, coins or not
+		// a new item every five levels, worn at once; the first solar system stops at its maximum bat level, 11
 		Options.s_coins = 10000;
-		TapButton(GearShop.m_upgradeBat.m_button);
+		for (int i = 0; i < 10; i++)
+		{
+			TapButton(GearShop.m_upgradeBat.m_button);
+		}
+		Assert.Equal(11, Options.stat_powerLevel);
 		Assert.Equal(2, RabbidItems.getBatItemLevel(false));
-		TapButton(GearShop.m_upgradeBat.m_button);
-		Assert.Equal(2, RabbidItems.getBatItemLevel(false));
-		Assert.Equal(10000 - Config.batUpgradePrize[1], Options.s_coins);
+		Assert.Equal(GearId.GEAR_BAT + 2, RabbidItems.getPlayerSelectedBat());
+		Assert.Equal(10000 - 4 * Config.batUpgradePrize[0] - 5 * Config.batUpgradePrize[1], Options.s_coins);
 	}
 
 	[Fact]

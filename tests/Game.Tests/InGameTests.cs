@@ -100,9 +100,11 @@ public class InGameTests : MissionTest
 		SkipIntro();
 		SwipeToLaunch();
 		FlyingRabbid first = Scene.m_flyingRabbid;
+		int tryId = MSDKTracking.TryID;
 		Ui.Tap(Game.m_pauseButton);
 		Ui.Tap(Ui.Field<MenuButton>(GameSceneState, "m_retryButton"));
 		Assert.IsType<IntroState>(GameSceneState);
+		Assert.Equal(tryId + 1, MSDKTracking.TryID);
 		Assert.False(Main.gamePaused);
 		Assert.NotSame(first, Scene.m_flyingRabbid);
 		Assert.False(Scene.m_flyingRabbid.m_hasBeenLaunched);
@@ -207,6 +209,13 @@ public class InGameTests : MissionTest
 		Ui.Tap(meter.m_refillButton);
 		Assert.Equal(0, Options.s_coins);
 		Assert.Equal(2, Scene.NbOfRefill);
+
+		// the end of the throw tells the analytics of the try's time and refills
+		Scene.m_collectedCoins = 8;
+		RunFrames(2);
+		MSDK.TrackedEvent tryStop = MSDK.TrackedEvents.FindLast(e => e.name == MSDKTracking.FE_TRY_STOP);
+		Assert.Equal("2", tryStop.parameters["NbRefuel"]);
+		Assert.NotEqual("00:00:00", tryStop.parameters["TryTime"]);
 	}
 
 	[Fact]
@@ -318,5 +327,11 @@ public class InGameTests : MissionTest
 		SwipeToLaunch();
 		RunUntil(() => GameSceneState is SolarSystemUnlockState || GameSceneState is SummaryState, 600);
 		Assert.IsType<SummaryState>(GameSceneState);
+
+		// the next mission counts its tries from the first
+		Assert.True(MSDKTracking.TryID > 1);
+		Ui.Tap(Ui.Field<MenuButton>(GameSceneState, "m_nextButton"));
+		Assert.Equal(1, Main.selectedMission);
+		Assert.Equal(1, MSDKTracking.TryID);
 	}
 }

@@ -9,6 +9,7 @@ public class PlayMissionTests : MissionTest
 	public void ASwipeLaunchesTheRabbidWithTheBatAndTheWonMissionPaysItsStarsAndCoins()
 	{
 		StartMission(0, 0);
+		int scores = MSDK.SubmittedScores.Count;
 		SkipIntro();
 		SwipeToLaunch();
 		Assert.True(Scene.m_flyingRabbid.m_hasBeenLaunched);
@@ -30,6 +31,11 @@ public class PlayMissionTests : MissionTest
 		Assert.Equal(reward, summary.CoinsWon);
 		Assert.Equal(reward + Scene.m_collectedCoins, Options.s_coins);
 		Assert.Equal(Options.s_coins, PlayerPrefs.GetInt("options_coins"));
+
+		// the flight's best speed and distances went to their leaderboards once, at the end of the throw
+		System.Collections.Generic.List<string> boards = MSDK.SubmittedScores.GetRange(scores, MSDK.SubmittedScores.Count - scores).ConvertAll(score => score.leaderboardId);
+		Assert.Contains("rabbids_leaderboard_topspeed", boards);
+		Assert.Equal(boards.Count, new System.Collections.Generic.HashSet<string>(boards).Count);
 
 		// back to the mission grid, which shows the stars
 		Ui.Tap(summary.MenuButton);

@@ -8,8 +8,7 @@ public class ServicesTests : GameTest
 {
 	public ServicesTests()
 	{
-		// The SDK's and the game's statics outlive a test: each test starts as a fresh launch of the game.
-		Config.mobileSDKInitialized = false;
+		// The SDK's statics outlive a test.
 		MSDK.TrackedEvents.Clear();
 		MSDK.ReportedAchievements.Clear();
 		MSDK.SubmittedScores.Clear();
@@ -52,7 +51,10 @@ public class ServicesTests : GameTest
 		// As FlyingRabbid does on a new highest speed of the flight.
 		AchievementManager.Instance.TrackField(AchievementManager.TrackingField.Speed, 120.7f, true);
 		AchievementManager.Instance.TrackField(AchievementManager.TrackingField.Speed, 80f, true);
+		Assert.Empty(MSDK.SubmittedScores);
 
+		// as GameState does at the end of a throw
+		LeaderBoardManager.Instance.SubmitPendingScores();
 		MSDK.SubmittedScore score = Assert.Single(MSDK.SubmittedScores);
 		Assert.Equal("rabbids_leaderboard_topspeed", score.leaderboardId);
 		Assert.Equal(120L, score.score);

@@ -96,6 +96,7 @@ public class InAppPurchasesManager
 		{
 			MSDKTracking.totalHardMoneySpent += m_item.prize;
 			Options.AddCoins(m_item.quantity, true, true);
+			AchievementManager.Instance.IncrementTrackingField(AchievementManager.TrackingField.BoughtCoinCount, 1f);
 			FDebug.Log("In-app purchase of " + productId + " paid: +" + m_item.quantity + " coins, " + Options.s_coins + " now");
 		}
 		else

@@ -3,9 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Sends the tracked values to the leaderboards service (Amazon GameCircle through MSDK, as the achievements).
-/// AchievementManager tells it of every tracking change; a change of a field that has a leaderboard submits the
-/// leaderboard's score when it beats the best one already sent (kept in PlayerPrefs). While GameCircle is not connected
-/// yet, the score waits and goes with the next change once it is.
+/// AchievementManager tells it of every tracking change; a change of a field that has a leaderboard keeps the
+/// leaderboard's score when it beats the best one already sent (kept in PlayerPrefs) and the one waiting. The scores
+/// waiting are sent once a throw ends (GameState); while GameCircle is not connected yet, they wait for the next one.
 /// </summary>
 public class LeaderBoardManager
 {
@@ -24,7 +24,7 @@ public class LeaderBoardManager
 
 	private static LeaderBoardManager s_instance;
 
-	// Scores waiting for the connection to GameCircle.
+	// Scores waiting for the end of the throw, or for the connection to GameCircle.
 	private Dictionary<LeaderBoardId, long> m_pendingScores = new Dictionary<LeaderBoardId, long>();
 
 	public static LeaderBoardManager Instance
@@ -73,7 +73,6 @@ public class LeaderBoardManager
 				}
 				break;
 		}
-		SubmitPendingScores();
 	}
 
 	public void OpenLeaderBoardsPanel()
@@ -123,7 +122,7 @@ public class LeaderBoardManager
 		m_pendingScores[p_leaderBoard] = p_score;
 	}
 
-	private void SubmitPendingScores()
+	public void SubmitPendingScores()
 	{
 		if (m_pendingScores.Count == 0)
 		{

@@ -154,6 +154,8 @@ public class Main : MonoBehaviour
 
 	void OnApplicationQuit()
 	{
+		MSDKTracking.totalTimePlayed = MSDKTracking.calculateTotalPlayedTime();
+		MSDKTracking.SessionPlaytime = MSDKTracking.totalTimePlayed;
 		MSDKTracking.logEvent_STOP_SESSION();
 	}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -348,6 +349,7 @@ public class GameState : State
 		Options.AddCoins(-price, false, true);
 		m_throwRabbid.refillFuel(m_fuelMeter.m_refillButton.fingerId);
 		m_scene.NbOfRefill++;
+		MSDKTracking.numRefuel++;
 		m_fuelMeter.updateRefillPrize();
 		m_fuelMeter.animateRefillButtonOut();
 		AchievementManager.Instance.IncrementTrackingField(AchievementManager.TrackingField.RefilledFuelCount, 1f);
@@ -392,6 +394,7 @@ public class GameState : State
 				MenuButton slot = BoostSlotButtons[i];
 				slot.m_spriteEngine.setSpriteFrameAndDimensions(slot.spriteId, FrameData.get(EnumUtils.Str2Enum<SpriteFrame>("IGS_ITEM_" + p_id.ToString())));
 				slot.setActive(false, false);
+				AchievementManager.Instance.TrackField(AchievementManager.TrackingField.FilledBoostSlotCount, i + 1, true);
 				break;
 			}
 		}
@@ -432,6 +435,11 @@ public class GameState : State
 		UiNotifications.removeTextsUntilActionCompleted();
 
 		m_throwRabbid = m_scene.m_flyingRabbid;
+		if (MSDKTracking.TryID == 1)
+		{
+			// the first try of a mission
+			MSDKTracking.firstTimeMissionStart = DateTime.Now;
+		}
 		m_starCountBefore = Options.stat_starCount;
 		m_freshThrow = true;
 		m_launchRequested = false;
@@ -640,6 +648,9 @@ public class GameState : State
 		}
 
 		Racing.startRace();
+		MSDKTracking.firstTryStartTime = DateTime.Now;
+		AchievementManager.Instance.StartTimerTracker(AchievementManager.TrackingField.FlightWithoutBoostDuration);
+		AchievementManager.Instance.StartTimerTracker(AchievementManager.TrackingField.FlightWithoutFailingDuration);
 		if (m_throwRabbid.HasJetpack && m_hudShown)
 		{
 			m_boostButton.show();
@@ -783,6 +794,13 @@ public class GameState : State
 		m_fuelMeter.animateRefillButtonOut();
 		// a tutorial text still waiting would hold back the failure popup
 		UiNotifications.removeTextsUntilActionCompleted();
+		AchievementManager.Instance.StopTimerTracker(AchievementManager.TrackingField.FlightWithoutBoostDuration);
+		AchievementManager.Instance.StopTimerTracker(AchievementManager.TrackingField.FlightWithoutFailingDuration);
+		LeaderBoardManager.Instance.SubmitPendingScores();
+		MSDKTracking.tryTime = MSDKTracking.calculateTryTime();
+		MSDKTracking.MissionTime = MSDKTracking.calculateMissionTime();
+		MSDKTracking.levelsTime += MSDKTracking.tryTime;
+		MSDKTracking.totalLevelsTime += MSDKTracking.tryTime;
 		MSDKTracking.logEvent_TRY_STOP();
 
 		if (p_success)

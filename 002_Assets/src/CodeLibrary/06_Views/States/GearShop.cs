@@ -5,8 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The gear shop, from the menus (MenuGearState) and in game (InGameGearState): the header bar with its back button,
 /// the coin counter, a tab for each category along the top and the rabbid wearing the chosen gear.
-/// Category 0, upgrades: the bat and jetpack cards; an upgrade buys the next item for coins, up to the current solar
-/// system's maximum level, and the rabbid takes the new item.
+/// Category 0, upgrades: the bat and jetpack cards; an upgrade buys the next level for coins (a new item every
+/// five levels), up to the current solar system's maximum level, and the rabbid takes a new item.
 /// Category 1, gear: the hat, and the bat and jetpack among the items owned, chosen with arrows and kept in PlayerPrefs.
 /// Category 2, coins: the coin packs, bought from the store through InAppPurchasesManager.
 /// </summary>
@@ -128,6 +128,7 @@ public static class GearShop
 
 		s_categoryCreated = false;
 		createCategory(m_selectedCategory);
+		AchievementManager.Instance.StartTimerTracker(AchievementManager.TrackingField.StayedInShopWithoutBuyingDuration, true);
 
 		FDebug.Log("Gear shop opened" + (inGame ? " in game" : string.Empty) + " on " + Strings.get(s_categoryNames[m_selectedCategory]) + ": " + Options.s_coins + " coins, bat item " + RabbidItems.getBatItemLevel(false) + ", jetpack item " + RabbidItems.getRocketItemLevel(false));
 	}
@@ -188,6 +189,7 @@ public static class GearShop
 		}
 
 		removeCategory();
+		AchievementManager.Instance.StopTimerTracker(AchievementManager.TrackingField.StayedInShopWithoutBuyingDuration);
 
 		for (int i = 0; i < CATEGORY_COUNT; i++)
 		{
@@ -338,9 +340,9 @@ public static class GearShop
 		int rocketItem = RabbidItems.getRocketItemLevel(false);
 
 		m_upgradeBat = new MenuUpgradeGadget(UpgradeGadgetCategory.ARM, new Vector2(-170f, -40f) * Main.m_globalSizeScale, m_entityEngine, m_shopSpriteEngine, Main.m_fontEngineSmall,
-			batItem, RabbidItems.BAT_ITEMS - 1, RabbidItems.getNextBatPrize(), batItem + 1, RabbidItems.BAT_ITEMS);
+			batItem, RabbidItems.BAT_ITEMS - 1, RabbidItems.getNextBatPrize(), RabbidItems.getCurrentBatLevel(), RabbidItems.batLevels);
 		m_upgradeJetpack = new MenuUpgradeGadget(UpgradeGadgetCategory.ROCKET, new Vector2(170f, -40f) * Main.m_globalSizeScale, m_entityEngine, m_shopSpriteEngine, Main.m_fontEngineSmall,
-			rocketItem, RabbidItems.ROCKET_ITEMS - 1, RabbidItems.getNextRocketPrize(), rocketItem + 1, RabbidItems.ROCKET_ITEMS);
+			rocketItem, RabbidItems.ROCKET_ITEMS - 1, RabbidItems.getNextRocketPrize(), RabbidItems.getCurrentRocketLevel(), RabbidItems.rocketLevels);
 
 		if (isBatAtMaxLevel())
 		{
@@ -371,17 +373,15 @@ public static class GearShop
 		return systems[ToolBox.limitBetween(Main.selectedSolarSystem, 0, systems.Count - 1)];
 	}
 
-	// Whether the next bat would pass the last item or the current system's maximum bat level.
+	// Whether the bat is at its last level or at the current system's maximum bat level.
 	public static bool isBatAtMaxLevel()
 	{
-		int next = RabbidItems.getBatItemLevel(false) + 1;
-		return next >= Config.batItemSteps.Length || Config.batItemSteps[next] > getCurrentSolarSystem().MaxBatLevel;
+		return Options.stat_powerLevel >= Mathf.Min(GameDataBank.Instance.BatConfiguration.BatMaxLevel, getCurrentSolarSystem().MaxBatLevel);
 	}
 
 	public static bool isRocketAtMaxLevel()
 	{
-		int next = RabbidItems.getRocketItemLevel(false) + 1;
-		return next >= Config.rocketItemSteps.Length || Config.rocketItemSteps[next] > getCurrentSolarSystem().MaxJetpackLevel;
+		return Options.stat_rocketLevel >= Mathf.Min(GameDataBank.Instance.JetpackConfiguration.JetPackMaxLevel, getCurrentSolarSystem().MaxJetpackLevel);
 	}
 
 	private static void upgradeBat()
@@ -391,7 +391,7 @@ public static class GearShop
 
 		if (isBatAtMaxLevel())
 		{
-			refuseUpgrade("bat", "item " + item + " is the most this solar system allows (power level " + getCurrentSolarSystem().MaxBatLevel + ")", false);
+			refuseUpgrade("bat", "power level " + Options.stat_powerLevel + " is the most this solar system allows", false);
 			return;
 		}
 		if (Options.s_coins < price)
@@ -401,14 +401,19 @@ public static class GearShop
 		}
 
 		Options.AddCoins(-price, false, false);
-		Options.stat_powerLevel = Config.batItemSteps[item + 1];
+		Options.stat_powerLevel++;
 		Options.save();
 
 		trackCoinsSpent("UPGRADE_BAT_" + (item + 1), price);
-		MSDKTracking.battingLVLLeaving = item + 2;
+		int newItem = RabbidItems.getBatItemLevel(false);
+		MSDKTracking.battingLVLLeaving = newItem + 1;
+		AchievementManager.Instance.TrackField(AchievementManager.TrackingField.BatUpgradeLevel, Options.stat_powerLevel);
 
-		equipBat(item + 1);
-		m_upgradeBat.updateInfo(item + 1, RabbidItems.BAT_ITEMS - 1, RabbidItems.getNextBatPrize(), item + 2, RabbidItems.BAT_ITEMS);
+		if (newItem > item)
+		{
+			equipBat(newItem);
+		}
+		m_upgradeBat.updateInfo(newItem, RabbidItems.BAT_ITEMS - 1, RabbidItems.getNextBatPrize(), RabbidItems.getCurrentBatLevel(), RabbidItems.batLevels);
 		m_upgradeBat.OnPoweredUp();
 		if (isBatAtMaxLevel())
 		{
@@ -416,7 +421,7 @@ public static class GearShop
 		}
 		Main.m_soundEngine.playSound(AudioStorage.get(HSound.UI_UPGRADE_BAT_01), 1.0f, false);
 
-		FDebug.Log("Gear shop: bat upgraded to item " + (item + 1) + " (power level " + Options.stat_powerLevel + ") for " + price + " coins, " + Options.s_coins + " left");
+		FDebug.Log("Gear shop: bat upgraded to power level " + Options.stat_powerLevel + " (item " + newItem + ") for " + price + " coins, " + Options.s_coins + " left");
 	}
 
 	private static void upgradeJetpack()
@@ -431,7 +436,7 @@ public static class GearShop
 		}
 		if (isRocketAtMaxLevel())
 		{
-			refuseUpgrade("jetpack", "item " + item + " is the most this solar system allows (level " + getCurrentSolarSystem().MaxJetpackLevel + ")", false);
+			refuseUpgrade("jetpack", "level " + Options.stat_rocketLevel + " is the most this solar system allows", false);
 			return;
 		}
 		if (Options.s_coins < price)
@@ -441,14 +446,19 @@ public static class GearShop
 		}
 
 		Options.AddCoins(-price, false, false);
-		Options.stat_rocketLevel = Config.rocketItemSteps[item + 1];
+		Options.stat_rocketLevel++;
 		Options.save();
 
 		trackCoinsSpent("UPGRADE_JETPACK_" + (item + 1), price);
-		MSDKTracking.propelerLVLLeaving = item + 2;
+		int newItem = RabbidItems.getRocketItemLevel(false);
+		MSDKTracking.propelerLVLLeaving = newItem + 1;
+		AchievementManager.Instance.TrackField(AchievementManager.TrackingField.JetpackUpgradeLevel, Options.stat_rocketLevel);
 
-		equipRocket(item + 1);
-		m_upgradeJetpack.updateInfo(item + 1, RabbidItems.ROCKET_ITEMS - 1, RabbidItems.getNextRocketPrize(), item + 2, RabbidItems.ROCKET_ITEMS);
+		if (newItem > item)
+		{
+			equipRocket(newItem);
+		}
+		m_upgradeJetpack.updateInfo(newItem, RabbidItems.ROCKET_ITEMS - 1, RabbidItems.getNextRocketPrize(), RabbidItems.getCurrentRocketLevel(), RabbidItems.rocketLevels);
 		m_upgradeJetpack.OnPoweredUp();
 		if (isRocketAtMaxLevel())
 		{
@@ -456,7 +466,7 @@ public static class GearShop
 		}
 		Main.m_soundEngine.playSound(AudioStorage.get(HSound.UI_UPGRADE_JETPACK_01), 1.0f, false);
 
-		FDebug.Log("Gear shop: jetpack upgraded to item " + (item + 1) + " (level " + Options.stat_rocketLevel + ") for " + price + " coins, " + Options.s_coins + " left");
+		FDebug.Log("Gear shop: jetpack upgraded to level " + Options.stat_rocketLevel + " (item " + newItem + ") for " + price + " coins, " + Options.s_coins + " left");
 	}
 
 	// Too few coins wobble the coin counter (with the invalid sound); other refusals only sound invalid.
@@ -488,6 +498,7 @@ public static class GearShop
 		MSDKTracking.totalCoinsSpentInShop += p_price;
 		MSDKTracking.numItemBought++;
 		MSDKTracking.logEvent_SECONDARY_STORE_PURCHASE();
+		AchievementManager.Instance.StopTimerTracker(AchievementManager.TrackingField.StayedInShopWithoutBuyingDuration);
 	}
 
 	//-------------------------------------
@@ -515,6 +526,7 @@ public static class GearShop
 		{
 			GearId hat = s_hats[m_hatPicker.Index];
 			equipHat(hat);
+			trackNewHat(hat);
 			m_hatPicker.showName(getHatName(hat));
 			FDebug.Log("Gear shop: hat " + hat + " chosen");
 		}
@@ -572,6 +584,17 @@ public static class GearShop
 		PlayerPrefs.Save();
 		RabbidItems.loadHatPrefab(p_hat);
 		m_rabbit.UpdateHat();
+	}
+
+	// A hat worn for the first time is the player's: each one counts once (BoughtHelmetCount).
+	private static void trackNewHat(GearId p_hat)
+	{
+		string key = "HatOwned_" + p_hat;
+		if (p_hat != GearId.BLING_NO_HAT && PlayerPrefs.GetInt(key, 0) == 0)
+		{
+			PlayerPrefs.SetInt(key, 1);
+			AchievementManager.Instance.IncrementTrackingField(AchievementManager.TrackingField.BoughtHelmetCount, 1f);
+		}
 	}
 
 	private static FFrame getBatFrame(int p_item)
@@ -656,6 +679,7 @@ public static class GearShop
 
 		if (p_paid)
 		{
+			AchievementManager.Instance.StopTimerTracker(AchievementManager.TrackingField.StayedInShopWithoutBuyingDuration);
 			Main.m_soundEngine.playSound(AudioStorage.get(HSound.STORE_BUY), 1.0f, false);
 		}
 		else

@@ -230,6 +230,7 @@ public class MenuMissionsSelectState : State
 					if (m_adminMode)
 					{
 						Main.selectedMission = i;
+						MSDKTracking.resetLevelStop();
 						Main.m_sceneManager.changeScene(Main.m_gameScene);
 					}
 				}
@@ -237,6 +238,7 @@ public class MenuMissionsSelectState : State
 				{
 					Main.m_soundEngine.playSound(AudioStorage.get(HSound.BUTTON_SELECT_GALAXY), 1.0f, false);
 					Main.selectedMission = i;
+					MSDKTracking.resetLevelStop();
                     Main.m_sceneManager.changeScene(Main.m_gameScene);
 				}
 			}

@@ -51,12 +51,15 @@ public class PauseState : State
 		}
 		else if (m_retryButton.wasReleased)
 		{
+			MSDKTracking.TryID++;
 			m_scene.resumeGame();
 			m_scene.restart();
 			m_scene.m_stateMachine.changeState(m_scene.state_intro);
 		}
 		else if (m_menuButton.wasReleased)
 		{
+			// the flight's timers stop with the throw left
+			AchievementManager.Instance.StopTimerTrackers();
 			m_scene.resumeGame();
 			Main.cameFromGameScene = true;
 			Main.m_sceneManager.changeScene(Main.m_menuScene);

@@ -115,6 +115,7 @@ public class SummaryState : State
 			if (Main.selectedMission + 1 < Missions.missionCount)
 			{
 				Main.selectedMission++;
+				MSDKTracking.resetLevelStop();
 				playAgain();
 			}
 			else
