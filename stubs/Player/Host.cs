@@ -74,10 +74,12 @@ public static class Host
 		}
 	}
 
-	// Runs frames 1..frames, each with its events; stops early when the game quits. Returns the frames run.
+	// Runs frames 1..frames, each with its events, and prints what the game copies to the clipboard; stops early when
+	// the game quits. Returns the frames run.
 	public static int Run(int frames, List<InputEvent> events)
 	{
 		int frame = 0;
+		string clipboard = GUIUtility.systemCopyBuffer;
 		while (frame < frames && !PlayerLoop.quitRequested)
 		{
 			frame++;
@@ -93,6 +95,11 @@ public static class Host
 				break;
 			}
 			PlayerLoop.RunFrame();
+			if (GUIUtility.systemCopyBuffer != clipboard)
+			{
+				clipboard = GUIUtility.systemCopyBuffer;
+				Console.WriteLine("[" + Time.frameCount + "] Clipboard: " + clipboard);
+			}
 		}
 		return frame;
 	}

@@ -83,6 +83,11 @@ public static class Ui
 		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 	}
 
+	public static T StaticField<T>(Type owner, string name)
+	{
+		return (T)owner.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+	}
+
 	// An entity of a UI engine on screen: the UI camera has one unit a pixel, its origin at the screen's centre.
 	public static Vector2 ScreenOf(FEntityEngine engine, int entityId)
 	{
@@ -117,6 +122,8 @@ public abstract class MissionTest : GameTest
 	protected static GameScene Scene { get { return Main.m_gameScene; } }
 	protected static GameState Game { get { return (GameState)Main.m_gameScene.state_game; } }
 	protected static IState GameSceneState { get { return Main.m_gameScene.m_stateMachine.getCurrentState(); } }
+	protected static bool ThrowOver { get { return Ui.Field<bool>(Game, "m_throwEnded"); } }
+	protected static bool Succeeded { get { return ThrowOver && Ui.Field<bool>(Game, "m_succeeded"); } }
 
 	// Without the ducks, which stand at random places on the planets.
 	protected static void StartMission(int p_system, int p_mission)
@@ -153,7 +160,7 @@ public abstract class MissionTest : GameTest
 		RunFrames(1);
 		Input.SimulateUp(rabbid.x + 120f, rabbid.y);
 		RunFrames(20);
-		Assert.True(Game.IsLaunched);
+		Assert.True(Ui.Field<bool>(Game, "m_released"));
 	}
 
 	protected static Planet PlanetNamed(string p_name)

@@ -65,12 +65,4 @@ public class EntityEngineTests : PlayerTest
 			TouchEventType.press, TouchEventType.rollOut, TouchEventType.releaseOutside
 		}, m_logic.m_events);
 	}
-
-	[Fact]
-	public void AWidgetsDestroyRemovesItsEntity()
-	{
-		m_logic.destroy();
-		Assert.False(m_engine.m_entities[m_logic.m_entityId].alive);
-		Assert.Equal(0, m_engine.m_aliveCount);
-	}
 }

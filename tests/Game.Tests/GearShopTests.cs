@@ -111,7 +111,7 @@ public class GearShopTests : GameTest
 		{
 			MSDK.TestPurchaseAnswer = MSDK.msdk_Result.PURCHASE_NOT_PAID;
 		}
-		Assert.Equal(GearShop.CoinPacks[1].quantity, Options.s_coins);
+		Assert.Equal(Ui.StaticField<GearItem[]>(typeof(GearShop), "s_coinPacks")[1].quantity, Options.s_coins);
 		Assert.False(UiNotifications.popupOnScreen);
 	}
 

@@ -15,8 +15,8 @@ public class InGameTests : MissionTest
 	// The text of the popup on screen.
 	static string PopupText()
 	{
-		object current = typeof(UiNotifications).GetField("s_current", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-		return current == null ? null : (string)current.GetType().GetField("text").GetValue(current);
+		object current = Ui.StaticField<object>(typeof(UiNotifications), "s_current");
+		return current == null ? null : Ui.Field<string>(current, "text");
 	}
 
 	// Taps a widget and tells whether the refusal's sound (the coin counter's wobble) played on one of the frames after.
@@ -74,7 +74,7 @@ public class InGameTests : MissionTest
 		RunFrames(5);
 		Assert.True(Scene.m_ticksFromThrowStart > ticks);
 		Assert.NotEqual(pausedAt, (Vector2)Scene.m_flyingRabbid.m_rigidbody.position);
-		Assert.False(Game.IsThrowOver);
+		Assert.False(ThrowOver);
 
 		// the back key pauses and resumes too
 		Key(KeyCode.Escape);
@@ -148,9 +148,17 @@ public class InGameTests : MissionTest
 		Assert.False(panel.IsShown);
 		Assert.IsType<GameState>(GameSceneState);
 
-		// in flight the jetpack pushes harder by the boost's factor
+		// in flight the jetpack pushes harder by the boost's factor: the same push with the boost and without
 		SwipeToLaunch();
-		Assert.True(ItemManager.Instance.IsEffectActive(ConsumableItemEffectType.JetpackPower));
+		FlyingRabbid rabbid = Scene.m_flyingRabbid;
+		rabbid.boost(0);
+		float boosted = rabbid.m_rigidbody.GetComponent<ConstantForce>().relativeForce.y;
+		ItemManager.Instance.Deactivate(ConsumableItemId.BOOST_ROCKET1);
+		rabbid.boost(0);
+		float unboosted = rabbid.m_rigidbody.GetComponent<ConstantForce>().relativeForce.y;
+		ConsumableItemEffect effect = GameDataBank.Instance.ConsumableItemsConfiguration.GetConsumableItemConf(ConsumableItemId.BOOST_ROCKET1).Effects.Find(e => e.Type == ConsumableItemEffectType.JetpackPower);
+		Assert.True(unboosted > 0f);
+		Assert.Equal(effect.Value, boosted / unboosted, 3);
 	}
 
 	[Fact]
@@ -165,10 +173,10 @@ public class InGameTests : MissionTest
 		Assert.True(ItemManager.Instance.isActive(ConsumableItemId.BLACK_HOLE));
 
 		SwipeToLaunch();
-		Assert.True(Game.IsBlackHolePulling);
+		Assert.True(Ui.Field<int>(Game, "m_blackHoleTicks") > 0);
 		Assert.True(Scene.m_flyingRabbid.IsBlackHoleActive);
 		Assert.Equal(1, Scene.m_gameEntityEngine.getAmountOfEntitiesWithType(EntityType.Vortex));
-		RunUntil(() => !Game.IsBlackHolePulling || Game.IsThrowOver, 200);
+		RunUntil(() => Ui.Field<int>(Game, "m_blackHoleTicks") == 0 || ThrowOver, 200);
 		Assert.False(Scene.m_flyingRabbid.IsBlackHoleActive);
 		Assert.False(ItemManager.Instance.isActive(ConsumableItemId.BLACK_HOLE));
 		Assert.Equal(0, Scene.m_gameEntityEngine.getAmountOfEntitiesWithType(EntityType.Vortex));
@@ -322,7 +330,7 @@ public class InGameTests : MissionTest
 		RunUntil(() => GameSceneState is SummaryState, 150);
 
 		// the next time, already unlocked: straight to the summary
-		Ui.Tap(((SummaryState)GameSceneState).RetryButton);
+		Ui.Tap(Ui.Field<MenuButton>(GameSceneState, "m_retryButton"));
 		SkipIntro();
 		SwipeToLaunch();
 		RunUntil(() => GameSceneState is SolarSystemUnlockState || GameSceneState is SummaryState, 600);

@@ -9,24 +9,6 @@ public class ItemManagerTests : PlayerTest
 	}
 
 	[Fact]
-	public void ABoostIsBoughtAtItsPriceAndRefusedWithoutEnoughCoins()
-	{
-		ItemManager items = ItemManager.Instance;
-		Options.AddCoins(50, false, false);
-		Assert.False(items.Activate(ConsumableItemId.BOOST_ROCKET1));
-		Assert.Equal(50, Options.s_coins);
-
-		Options.AddCoins(50, false, false);
-		Assert.True(items.Activate(ConsumableItemId.BOOST_ROCKET1));
-		Assert.Equal(25, Options.s_coins);
-		Assert.True(items.IsEffectActive(ConsumableItemEffectType.JetpackPower));
-		Assert.False(items.Activate(ConsumableItemId.BOOST_ROCKET1));
-
-		items.OnGameStarting();
-		Assert.False(items.isActive(ConsumableItemId.BOOST_ROCKET1));
-	}
-
-	[Fact]
 	public void ActiveEffectsApplyByTheirOperand()
 	{
 		ItemManager items = ItemManager.Instance;

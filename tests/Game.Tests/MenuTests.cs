@@ -24,6 +24,23 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void TheOptionsInfoButtonShowsTheCreditsAndBackReturnsToTheTitle()
+	{
+		ToTitleScreen();
+		Ui.Tap(Ui.Field<MenuButton>(MenuState, "m_optionButton"));
+		Ui.Tap(Ui.Field<TitleScreenSubmenu.TitleScreenSubmenuButton>(MenuState, "m_infoButton").m_button);
+		Assert.IsType<InfoState>(MenuState);
+		string[] lines = Ui.StaticField<string[]>(typeof(CreditScroller), "lines");
+		Assert.Equal("<m>Rabbids in space", lines[0]);
+		Assert.Contains("<m>Thanks for playing!", lines);
+
+		// the header's back button, once slid in
+		RunFrames(30);
+		Ui.Tap(Ui.Field<MenuHeaderBar>(MenuState, "m_headerBar").m_backButton);
+		Assert.IsType<MainMenuState>(MenuState);
+	}
+
+	[Fact]
 	public void TheBackKeyAsksToConfirmTheExitResumeStaysAndExitQuits()
 	{
 		ToTitleScreen();

@@ -23,6 +23,13 @@ public class NewsTests : GameTest
 		StartWithNews();
 		MenuButton news = Ui.Field<MenuButton>(MenuState, "m_newsButton");
 		Assert.NotNull(news);
+
+		// under the exit confirmation, as the title's other buttons, it takes no tap
+		Key(KeyCode.Escape);
+		Ui.Tap(news);
+		Assert.True(WebNewsManager.getInstance().hasNews());
+		Ui.Tap(UiNotifications.button2);
+
 		Ui.Tap(news);
 		Assert.Null(Ui.Field<MenuButton>(MenuState, "m_newsButton"));
 		Assert.False(WebNewsManager.getInstance().hasNews());

@@ -14,8 +14,9 @@ public class PlayMissionTests : MissionTest
 		SwipeToLaunch();
 		Assert.True(Scene.m_flyingRabbid.m_hasBeenLaunched);
 		Assert.True(Scene.m_gravityEnabled);
-		Assert.Equal(GameDataBank.Instance.BatConfiguration.BatForceMin, Game.BatForce);
-		Assert.True(Game.LaunchDirection.x > 0f && Game.LaunchDirection.y > 0f);
+		Assert.Equal(GameDataBank.Instance.BatConfiguration.BatForceMin, Ui.Field<float>(Game, "m_batForce"));
+		Vector2 direction = Ui.Field<Vector2>(Game, "m_launchDirection");
+		Assert.True(direction.x > 0f && direction.y > 0f);
 		Assert.True(Scene.m_flyingRabbid.m_rigidbody.velocity.y > 0f);
 		Assert.True(Scene.m_ticksFromThrowStart > 0);
 
@@ -24,11 +25,11 @@ public class PlayMissionTests : MissionTest
 		SummaryState summary = (SummaryState)GameSceneState;
 		int stars = Missions.GetWonStars(0, 0);
 		Assert.InRange(stars, 1, 3);
-		Assert.Equal(stars, summary.Stars);
+		Assert.Equal(stars, Ui.Field<int>(summary, "m_stars"));
 		Assert.Equal(stars, Options.stat_starCount);
 		GameDataBank.SolarSystemConfigurationClass system = GameDataBank.Instance.MissionsConfiguration.SolarSystems[0];
 		int reward = stars == 3 ? system.Reward3Star : (stars == 2 ? system.Reward2Star : system.Reward1Star);
-		Assert.Equal(reward, summary.CoinsWon);
+		Assert.Equal(reward, Ui.Field<int>(summary, "m_reward") + Ui.Field<int>(summary, "m_bonus"));
 		Assert.Equal(reward + Scene.m_collectedCoins, Options.s_coins);
 		Assert.Equal(Options.s_coins, PlayerPrefs.GetInt("options_coins"));
 
@@ -38,7 +39,7 @@ public class PlayMissionTests : MissionTest
 		Assert.Equal(boards.Count, new System.Collections.Generic.HashSet<string>(boards).Count);
 
 		// back to the mission grid, which shows the stars
-		Ui.Tap(summary.MenuButton);
+		Ui.Tap(Ui.Field<MenuButton>(summary, "m_menuButton"));
 		RunFrames(3);
 		Assert.IsType<MenuMissionsSelectState>(MenuState);
 		SelectMissionButton[] buttons = Ui.Field<SelectMissionButton[]>(MenuState, "m_missionButtons");
@@ -63,8 +64,8 @@ public class PlayMissionTests : MissionTest
 		first.m_rigidbody.rotation = Quaternion.identity;
 		first.m_rigidbody.velocity = Vector3.zero;
 		first.m_rigidbody.angularVelocity = Vector3.zero;
-		RunUntil(() => Game.IsThrowOver, 120);
-		Assert.False(Game.HasSucceeded);
+		RunUntil(() => ThrowOver, 120);
+		Assert.False(Succeeded);
 		Assert.True(first.OnGroundDuration >= GameDataBank.Instance.FlyingRabbitConfiguration.NeededGroundTimeToLoose);
 		RunUntil(() => UiNotifications.popupOnScreen, 60);
 		Assert.Equal(PopupType.Alert, UiNotifications.popupType);
@@ -79,7 +80,7 @@ public class PlayMissionTests : MissionTest
 		Assert.Equal(0f, Scene.m_travelledDistance);
 		SkipIntro();
 		SwipeToLaunch();
-		Assert.False(Game.IsThrowOver);
+		Assert.False(ThrowOver);
 	}
 
 	[Fact]
@@ -91,8 +92,8 @@ public class PlayMissionTests : MissionTest
 		SwipeToLaunch();
 		Scene.m_travelledDistance = 1900f;
 		RunFrames(2);
-		Assert.True(Game.IsThrowOver);
-		Assert.False(Game.HasSucceeded);
+		Assert.True(ThrowOver);
+		Assert.False(Succeeded);
 		RunUntil(() => UiNotifications.popupOnScreen, 60);
 		Ui.Tap(UiNotifications.button2);
 		RunFrames(2);
@@ -204,7 +205,7 @@ public class PlayMissionTests : MissionTest
 		// a cow ahead on the right: counted once, and the rabbid bounces back off it
 		Cow cow = new Cow(rabbid.m_pos + new Vector2(30f, 0f));
 		RunFrames(1);
-		Assert.True(cow.WasHit);
+		Assert.True(Ui.Field<bool>(cow, "m_wasHitBefore"));
 		Assert.Equal(1, Scene.m_cowHitCounter);
 		Assert.True(rabbid.m_rigidbody.velocity.x < 0f);
 		RunFrames(30);
@@ -230,6 +231,6 @@ public class PlayMissionTests : MissionTest
 		Scene.m_flyingRabbid.m_rigidbody.position = star;
 		RunFrames(3);
 		Assert.Equal(1, Scene.m_starHitCounter);
-		Assert.True(Game.HasSucceeded);
+		Assert.True(Succeeded);
 	}
 }

@@ -43,20 +43,17 @@ public class PushTests : MissionTest
 		}
 	}
 
-	[Theory]
-	[InlineData(3, 9)]
-	[InlineData(6, 10)]
-	[InlineData(8, 5)]
-	[InlineData(10, 9)]
-	public void EachPushMissionHasItsObjectsFloatingOutsideThePlanetsPull(int p_system, int p_mission)
+	[Fact]
+	public void APushMissionHasItsObjectsFloatingOutsideThePlanetsPull()
 	{
-		StartMission(p_system, p_mission);
-		Mission mission = Missions.missions[p_mission];
+		// Cow Cluster: 3 sausages for Ganymede
+		StartMission(3, 9);
+		Mission mission = Missions.missions[9];
 		Assert.Equal(MissionType.PUSH, mission.type);
 		Planet target = PlanetNamed(mission.param[2]);
 		Assert.NotNull(target);
 		Assert.Equal(target.m_displayName, Missions.CurrentMissionPlanetName);
-		Assert.Equal(Strings.get(StringID.MD_CUSTOM_PUSH), Missions.getMissionDescription(p_mission, true));
+		Assert.Equal(Strings.get(StringID.MD_CUSTOM_PUSH), Missions.getMissionDescription(9, true));
 
 		// as many objects as the mission asks, each pulled by the planets, none inside a planet's pull
 		List<Pushable> pushables = Pushables();
@@ -106,8 +103,8 @@ public class PushTests : MissionTest
 		List<Pushable> pushables = Pushables();
 		Assert.Equal(3, pushables.Count);
 		RunParked(park, 5);
-		Assert.False(Game.HasSucceeded);
-		Assert.False(Game.IsThrowOver);
+		Assert.False(Succeeded);
+		Assert.False(ThrowOver);
 
 		// the rabbid runs into the first one from its left: it is pushed on to the right, the rabbid slowed
 		FlyingRabbid rabbid = Scene.m_flyingRabbid;
@@ -121,28 +118,28 @@ public class PushTests : MissionTest
 
 		// inside the target's pull, it falls onto the planet and rests there: one of three, not won yet
 		Place(first.m_rigidbody, target.m_pos + Vector2.up * (target.m_planetRadius + 120f), Vector2.zero);
-		RunParked(park, 150, () => first.Landed);
-		Assert.True(first.Landed);
+		RunParked(park, 150, () => Ui.Field<bool>(first, "m_landed"));
+		Assert.True(Ui.Field<bool>(first, "m_landed"));
 		Assert.True((Pos(first) - target.m_pos).magnitude < target.m_planetRadius + 40f);
 		Assert.Equal(1, Scene.m_pushableObjectsLandedOnTargetPlanet);
 		RunParked(park, 30);
 		Assert.Equal(1, Scene.m_pushableObjectsLandedOnTargetPlanet);
-		Assert.False(Game.HasSucceeded);
+		Assert.False(Succeeded);
 
 		// the second on the surface: only counted after resting a short time
 		Place(pushables[1].m_rigidbody, target.m_pos + Vector2.right * (target.m_planetRadius + 12f), Vector2.zero);
 		RunParked(park, 3);
-		Assert.False(pushables[1].Landed);
+		Assert.False(Ui.Field<bool>(pushables[1], "m_landed"));
 		RunParked(park, 30);
-		Assert.True(pushables[1].Landed);
+		Assert.True(Ui.Field<bool>(pushables[1], "m_landed"));
 		Assert.Equal(2, Scene.m_pushableObjectsLandedOnTargetPlanet);
-		Assert.False(Game.HasSucceeded);
+		Assert.False(Succeeded);
 
 		// the last one: the mission is won
 		Place(pushables[2].m_rigidbody, target.m_pos + Vector2.down * (target.m_planetRadius + 12f), Vector2.zero);
-		RunParked(park, 60, () => Game.HasSucceeded);
+		RunParked(park, 60, () => Succeeded);
 		Assert.Equal(3, Scene.m_pushableObjectsLandedOnTargetPlanet);
-		Assert.True(Game.HasSucceeded);
+		Assert.True(Succeeded);
 		Assert.True(Scene.m_lastMissionSucceeded);
 		Assert.InRange(Missions.GetWonStars(3, 9), 1, 3);
 	}

@@ -13,6 +13,9 @@ public class ServicesTests : GameTest
 		MSDK.ReportedAchievements.Clear();
 		MSDK.SubmittedScores.Clear();
 		GUIUtility.systemCopyBuffer = "";
+		// So does the play time counted at a quit.
+		MSDKTracking.totalTimePlayed = System.TimeSpan.Zero;
+		MSDKTracking.SessionPlaytime = System.TimeSpan.Zero;
 	}
 
 	static MSDK.TrackedEvent LastEvent(string name)
@@ -63,14 +66,13 @@ public class ServicesTests : GameTest
 	[Fact]
 	public void TheSessionEventsCarryTheirFields()
 	{
-		RunFrames(5);
-		MSDK.TrackedEvent start = LastEvent(MSDKTracking.FE_START_SESSION);
-		Assert.Equal("US", start.parameters["Country"]);
-		Assert.Equal("NA", start.parameters["ConnectionType"]);
-		Assert.Equal("00:00:00", start.parameters["GlobalPlaytime"]);
-
+		// the play time starts at the splash's end and is counted at the quit
+		ToTitleScreen();
+		Assert.Equal("00:00:00", LastEvent(MSDKTracking.FE_START_SESSION).parameters["GlobalPlaytime"]);
 		PlayerLoop.Quit();
 		MSDK.TrackedEvent stop = LastEvent(MSDKTracking.FE_STOP_SESSION);
+		Assert.NotEqual("00:00:00", stop.parameters["GlobalPlaytime"]);
+		Assert.NotEqual("00:00:00", stop.parameters["SessionPlaytime"]);
 		Assert.Equal(Options.s_coins.ToString(), stop.parameters["PlayerCoins"]);
 		Assert.Contains("NbStoreVisit", stop.parameters.Keys);
 	}

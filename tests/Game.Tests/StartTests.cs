@@ -13,6 +13,19 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void VideoAdsAreSetUpFromTheStartObjectsAdColonySettings()
+	{
+		RunFrames(2);
+		AdcolonyMain ads = AdcolonySettings.main;
+		Assert.Same(ads, GameObject.Find("Main").GetComponent<AdcolonyMain>());
+		Assert.Equal("1.0", Ui.Field<string>(ads, "version"));
+		Assert.Equal("app-rabbids-space", Ui.Field<string>(ads, "appId"));
+		Assert.Equal("zone-video-1", Ui.Field<string>(ads, "zoneId1"));
+		Assert.Equal("zone-v4vc", Ui.Field<string>(ads, "v4vcId"));
+		Assert.Same(ads, AdColony.OnVideoFinished.Target);
+	}
+
+	[Fact]
 	public void ATapDuringTheSplashSkipsToTheTitleScreen()
 	{
 		RunFrames(10);

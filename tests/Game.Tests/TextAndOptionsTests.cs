@@ -1,5 +1,3 @@
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 public class TextAndOptionsTests : PlayerTest
@@ -23,29 +21,14 @@ public class TextAndOptionsTests : PlayerTest
 		}
 	}
 
+	// The rest of the saved options goes through the same save and load as the title's sound and music (MenuTests).
 	[Fact]
-	public void OptionsAreSavedAndReadBackAfterARestart()
+	public void ABestRaceTimeIsKeptForItsSystemAndSpendingStopsAtNoCoins()
 	{
 		Options.load();
-		Options.AddCoins(120, false, false);
-		Options.stat_starCount = 7;
-		Options.stat_rocketLevel = 3;
-		Options.pref_musicOn = false;
 		Options.setBestRaceTimeForLevel(42, 2);
-		Options.save();
-
-		string saved = Application.persistentDataPath;
-		Application.persistentDataPath = Path.Combine(saved, "elsewhere");
-		Options.load();
-		Assert.Equal(0, Options.s_coins);
-		Application.persistentDataPath = saved;
-		Options.load();
-
-		Assert.Equal(120, Options.s_coins);
-		Assert.Equal(7, Options.stat_starCount);
-		Assert.Equal(3, Options.getPlayerRocketLevel());
-		Assert.False(Options.pref_musicOn);
 		Assert.Equal(42, Options.getBestRaceTimeForLevel(2));
+		Options.AddCoins(120, false, false);
 		Options.AddCoins(-500, false, true);
 		Assert.Equal(0, Options.s_coins);
 	}

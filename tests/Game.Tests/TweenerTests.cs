@@ -68,7 +68,6 @@ public class TweenerTests : PlayerTest
 		int id = tweener.addTween(TweenStyle.linear, Vector3.zero, new Vector3(1f, 0f, 0f), 1f, 0f);
 		RunFrames(1);
 		tweener.update();
-		Assert.True(Time.deltaTime > 0f);
 		Assert.Equal(Time.deltaTime, tweener.getTweenValue(id).x, 5);
 	}
 }

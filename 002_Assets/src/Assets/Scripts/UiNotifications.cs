@@ -19,7 +19,6 @@ public static class UiNotifications
 		public string button1Text;
 		public string button2Text;
 		public PopupAction action;
-		public bool showHand;
 		public Action onButton1;
 		public Action onButton2;
 		public Action<bool> onDisplayChange;
@@ -84,7 +83,7 @@ public static class UiNotifications
 	{
 		float width = 300f * Main.m_globalSizeScale;
 		float height = 160f * Main.m_globalSizeScale;
-		s_queue.Add(new Popup { type = p_type, title = p_title, text = p_text, button1Text = p_button1Text, button2Text = p_button2Text, action = p_action, showHand = p_showHand, onButton1 = p_onButton1, onButton2 = p_onButton2, rect = new Rect(-width * 0.5f, -height * 0.5f, width, height) });
+		s_queue.Add(new Popup { type = p_type, title = p_title, text = p_text, button1Text = p_button1Text, button2Text = p_button2Text, action = p_action, onButton1 = p_onButton1, onButton2 = p_onButton2, rect = new Rect(-width * 0.5f, -height * 0.5f, width, height) });
 	}
 
 	/// <summary>
@@ -92,7 +91,7 @@ public static class UiNotifications
 	/// </summary>
 	public static void AddTextUntilActionCompleted(string p_text, PopupAction p_action, bool p_showHand, string p_title, string p_buttonText, Action<bool> p_onDisplayChange, float p_x, float p_y, float p_width, float p_height)
 	{
-		s_queue.Add(new Popup { type = PopupType.TextWhileActionNotCompleted, title = p_title, text = p_text, button1Text = p_buttonText, action = p_action, showHand = p_showHand, onDisplayChange = p_onDisplayChange, rect = new Rect(p_x - p_width * 0.5f, p_y - p_height * 0.5f, p_width, p_height) });
+		s_queue.Add(new Popup { type = PopupType.TextWhileActionNotCompleted, title = p_title, text = p_text, button1Text = p_buttonText, action = p_action, onDisplayChange = p_onDisplayChange, rect = new Rect(p_x - p_width * 0.5f, p_y - p_height * 0.5f, p_width, p_height) });
 	}
 
 	public static void removePopupNotification()

@@ -500,6 +500,9 @@ public class MainMenuState : State
 			m_playButton.setVisibility(false);
 			m_optionButton.setVisibility(false);
 			m_miscButton.setVisibility(false);
+			if (m_newsButton != null) {
+				m_newsButton.setVisibility(false);
+			}
 			m_spriteEngine.setSpriteVisibility(m_logoSpriteId, false, false );
 
 			if (m_optionsSubmenu.IsVisible) {
@@ -515,6 +518,9 @@ public class MainMenuState : State
 			m_playButton.setVisibility(true);
 			m_optionButton.setVisibility(true);
 			m_miscButton.setVisibility(true);
+			if (m_newsButton != null) {
+				m_newsButton.setVisibility(true);
+			}
 			m_spriteEngine.setSpriteVisibility(m_logoSpriteId, true, false );
 		}
 

@@ -48,11 +48,6 @@ public class Cow : BasicEntity
 		}
 	}
 
-	public bool WasHit
-	{
-		get { return m_wasHitBefore; }
-	}
-
 	public override void update()
 	{
 		m_floatAngle = ToolBox.getCappedAngle(m_floatAngle + 2f);

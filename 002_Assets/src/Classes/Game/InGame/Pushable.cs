@@ -58,11 +58,6 @@ public class Pushable : BasicEntity
 		}
 	}
 
-	public bool Landed
-	{
-		get { return m_landed; }
-	}
-
 	public override void update()
 	{
 		if (m_landed || m_targetPlanet == null)

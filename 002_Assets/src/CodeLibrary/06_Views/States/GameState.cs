@@ -84,13 +84,6 @@ public class GameState : State
 	private int m_blackHoleTicks;
 	private Vector2 m_blackHoleDirection;
 
-	public bool IsLaunched { get { return m_released; } }
-	public bool IsThrowOver { get { return m_throwEnded; } }
-	public bool HasSucceeded { get { return m_throwEnded && m_succeeded; } }
-	public Vector2 LaunchDirection { get { return m_launchDirection; } }
-	public float BatForce { get { return m_batForce; } }
-	public bool IsBlackHolePulling { get { return m_blackHoleTicks > 0; } }
-
 	//-----------------------------------------------------------------
 	// state
 	//-----------------------------------------------------------------

@@ -81,11 +81,6 @@ public static class GearShop
 	private static FSpriteEngine m_shopSpriteEngine;
 	private static UpgradeScreenRabbit m_rabbit;
 
-	public static GearItem[] CoinPacks
-	{
-		get { return s_coinPacks; }
-	}
-
 	public static void createShop(FEntityEngine p_entityEngine, FSpriteEngine p_spriteEngine, FSpriteEngine p_spriteEngine3, FSpriteEngine p_shopSpriteEngine)
 	{
 		if (s_isActive && p_entityEngine == m_entityEngine)

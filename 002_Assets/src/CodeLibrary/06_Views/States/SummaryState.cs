@@ -31,12 +31,6 @@ public class SummaryState : State
 	private int m_bonus;
 	private int m_collectedCoins;
 
-	public int Stars { get { return m_stars; } }
-	public int CollectedCoins { get { return m_collectedCoins; } }
-	public int CoinsWon { get { return m_reward + m_bonus; } }
-	public MenuButton RetryButton { get { return m_retryButton; } }
-	public MenuButton MenuButton { get { return m_menuButton; } }
-
 	/// <summary>
 	/// The coins of a succeeded mission (Missions.setMissionAsComplete has run): the system's reward for the stars won
 	/// and the replay bonus, paid to the player and saved.
