@@ -65,4 +65,30 @@ public class EntityEngineTests : PlayerTest
 			TouchEventType.press, TouchEventType.rollOut, TouchEventType.releaseOutside
 		}, m_logic.m_events);
 	}
+
+	[Fact]
+	public void AnEntitysGameObjectIsPausedAndReplacedWithItsLayerScaleAndRenderer()
+	{
+		GameObject smoke = new GameObject("Smoke");
+		smoke.AddComponent<ParticleEmitter>();
+		int id = m_engine.addEntity(EntityType.UiElement, Vector3.zero);
+		m_engine.createEntityGameObject(id, smoke, 2f);
+		m_engine.pauseAllParticleEffetcs(true);
+		Assert.False(m_engine.m_entities[id].visualData.gameObject.GetComponent<ParticleEmitter>().enabled);
+		m_engine.pauseAllParticleEffetcs(false);
+		Assert.True(m_engine.m_entities[id].visualData.gameObject.GetComponent<ParticleEmitter>().enabled);
+
+		GameObject rock = new GameObject("Rock");
+		rock.AddComponent<MeshRenderer>();
+		m_engine.replaceEntityGameObject(id, rock);
+		GameObject replaced = m_engine.m_entities[id].visualData.gameObject;
+		Assert.Same(replaced.GetComponent<Renderer>(), m_engine.m_entities[id].renderer);
+		Assert.Equal(8, replaced.layer);
+		Assert.Equal(new Vector3(2f, 2f, 2f), replaced.transform.localScale);
+
+		// none given: a new, empty one
+		m_engine.replaceEntityGameObject(id, null);
+		Assert.NotSame(replaced, m_engine.m_entities[id].visualData.gameObject);
+		Assert.Null(m_engine.m_entities[id].renderer);
+	}
 }

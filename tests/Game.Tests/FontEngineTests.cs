@@ -62,4 +62,12 @@ public class FontEngineTests : PlayerTest
 		Assert.Equal(4, m_font.m_spriteEngine.m_sprites[box].childAmount);
 		Near(Letter(box, 0) - new Vector3(0f, 32f, 0f), Letter(box, 2));
 	}
+
+	[Fact]
+	public void ARadialStringSkipsALetterTheFontLacksAsAStraightOneDoes()
+	{
+		int anchor = m_font.createRadialString("AxB", Vector3.zero, 1f, 100f, 0f, 0, false, FAlign.LEFT);
+		m_font.update();
+		Assert.Equal(2, m_font.m_spriteEngine.m_sprites[anchor].childAmount);
+	}
 }

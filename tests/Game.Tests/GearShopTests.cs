@@ -45,6 +45,7 @@ public class GearShopTests : GameTest
 		Assert.Equal(0, RabbidItems.getBatItemLevel(false));
 		Assert.Equal(60 - Config.batUpgradePrize[0], Options.s_coins);
 		Assert.Equal(Options.stat_powerLevel, PlayerPrefs.GetInt("options_powerLevel"));
+		Assert.Equal(2, Ui.Field<System.Collections.Generic.List<int>>(GearShop.m_upgradeBat, "m_levelSpriteIds").FindAll(id => GearShop.m_upgradeBat.m_spriteEngine.m_sprites[id].frame.x == FrameData.get(SpriteFrame.SHOP_UPGRADE_LEVEL_ON).x).Count);
 		RunFrames(70);
 		Assert.Equal(1, PlayerPrefs.GetInt("achievement_NEW_BAT"));
 

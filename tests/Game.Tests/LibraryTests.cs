@@ -73,6 +73,11 @@ public class LibraryTests : PlayerTest
 			Assert.True(downloader.m_offline);
 			RunFramesUntil(() => downloader.m_fetchingData);
 			Assert.True(downloader.m_fetchingData, "fetched again after the retry delay");
+
+			WWWDownloader unheard = new GameObject("Unheard").AddComponent<WWWDownloader>();
+			unheard.initWithUrl(server.url + "news.txt", false, 0, "news");
+			RunFramesUntil(() => !unheard.m_fetchingData);
+			Assert.True(unheard.m_offline, "a failure with nobody subscribed ends the fetch");
 		}
 	}
 }

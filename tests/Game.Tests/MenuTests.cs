@@ -65,6 +65,7 @@ public class MenuTests : GameTest
 		Assert.IsType<SolarSystemsState>(MenuState);
 		StarMap map = Ui.Field<StarMap>(MenuState, "m_starMap");
 		Assert.True(map.systems[1].IsLocked);
+		Assert.False(Main.s_isLastLevelUnlocked);
 		Ui.Tap(map.systems[1]);
 		RunFrames(30);
 		Assert.IsType<SolarSystemsState>(MenuState);
@@ -106,5 +107,30 @@ public class MenuTests : GameTest
 		RunFrames(2);
 		Key(KeyCode.DownArrow);
 		Assert.Equal("m_shopButton", ControllerMapping.selectedButton);
+	}
+
+	[Fact]
+	public void AMissionPanelsButtonsTweenToTheirGridPlacesAndItsChestShowsAgainAtItsSizeAndGoesWithIt()
+	{
+		ToTitleScreen();
+		FEntityEngine engine = Main.m_menuScene.m_uiEntityEngine;
+		MenuSelectMission panel = new MenuSelectMission(Vector2.zero, 5, engine, Main.m_menuScene.m_uiSpriteEngine, Main.m_fontEngineSmall);
+		for (int i = 0; i < 7; i++)
+		{
+			panel.addBasicButton(Vector2.zero, 1f, 1f, false, 0, SpriteFrame.EMPTY, 0, false);
+		}
+		Vector3 seventh = engine.getEntityPosition(panel.m_buttons[6].m_entityId);
+		panel.animateIn();
+		RunFrames(60);
+		Assert.Equal(seventh, engine.getEntityPosition(panel.m_buttons[6].m_entityId));
+
+		panel.addChestButton();
+		RunFrames(60);
+		panel.m_chestButton.setVisibility(false);
+		panel.m_chestButton.setVisibility(true);
+		int chest = panel.m_chestButton.m_entityId;
+		Assert.Equal(1f, engine.m_entities[chest].visualData.scale);
+		panel.destroy();
+		Assert.False(engine.m_entities[chest].alive);
 	}
 }

@@ -233,4 +233,26 @@ public class PlayMissionTests : MissionTest
 		Assert.Equal(1, Scene.m_starHitCounter);
 		Assert.True(Succeeded);
 	}
+
+	[Fact]
+	public void TheLevelsReadTheSamePlacesWhereTheDeviceWritesDecimalsWithACommaAsOnADotOne()
+	{
+		RunFrames(2);
+		Vector2 moon = SolarSystems.systems[0].planet[1].pos;
+		System.Globalization.CultureInfo device = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		System.Globalization.CultureInfo.CurrentCulture = comma;
+		try
+		{
+			SolarSystems.loadSolarSystemDataFromXml();
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = device;
+		}
+		Assert.Equal("Moon", SolarSystems.systems[0].planet[1].name);
+		Assert.Equal(moon, SolarSystems.systems[0].planet[1].pos);
+	}
 }

@@ -43,14 +43,16 @@ public class WWWDownloader : MonoBehaviour {
 				{
 					if(m_www.error!=null)
 					{
-						downloadFailed(m_www.error);
+						if(downloadFailed != null)
+							downloadFailed(m_www.error);
 						FDebug.LogError("Data fetch error from "+m_www.url);
 						m_offline = true;
 						m_retryDelayCounter = 0;
 					}
 					else
 					{
-						downloadComplete(m_www,m_tag);
+						if(downloadComplete != null)
+							downloadComplete(m_www,m_tag);
 						FDebug.Log("Data fetch complete from "+m_www.url);
 						m_offline = false;
 					}
@@ -66,6 +68,7 @@ public class WWWDownloader : MonoBehaviour {
 				{
 					if(m_retryDelayCounter>=m_retryDelayTicks)
 					{
+						m_www.Dispose();
 						m_www = new WWW(m_url);
 						m_fetchingData = true;
 						FDebug.Log("Retry Fetching data from "+m_url);

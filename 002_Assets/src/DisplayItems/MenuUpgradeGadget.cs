@@ -150,7 +150,7 @@ public class MenuUpgradeGadget : UiEntityBase
         for (int i = 1; i <= p_maxLevel; ++i)
         {
             FFrame lvlFrame;
-            if (p_currentLevel > i)
+            if (p_currentLevel >= i)
             {
                 lvlFrame = FrameData.get(SpriteFrame.SHOP_UPGRADE_LEVEL_ON);
             }

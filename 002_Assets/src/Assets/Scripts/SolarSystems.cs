@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -77,14 +78,14 @@ public static class SolarSystems
 						}
 						if (flag)
 						{
-							float gReach = float.Parse(xmlReader.GetAttribute("width"));
+							float gReach = float.Parse(xmlReader.GetAttribute("width"), CultureInfo.InvariantCulture);
 							systems[i].planet[num2].gReach = gReach;
 						}
 						else if (flag2)
 						{
-							float x = float.Parse(xmlReader.GetAttribute("x"));
-							float num3 = float.Parse(xmlReader.GetAttribute("y"));
-							float num4 = float.Parse(xmlReader.GetAttribute("width"));
+							float x = float.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture);
+							float num3 = float.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture);
+							float num4 = float.Parse(xmlReader.GetAttribute("width"), CultureInfo.InvariantCulture);
 							systems[i].planet[num2].size = num4;
 							Vector2 pos = (new Vector2(x, 0f - num3) + new Vector2(num4, 0f - num4) * 0.5f) * 2f;
 							systems[i].planet[num2].pos = pos;
@@ -99,10 +100,10 @@ public static class SolarSystems
 							float result2 = 0f;
 							float result3 = 0f;
 							float result4 = 0f;
-							float.TryParse(xmlReader.GetAttribute("x"), out result);
-							float.TryParse(xmlReader.GetAttribute("y"), out result2);
-							float.TryParse(xmlReader.GetAttribute("width"), out result3);
-							float.TryParse(xmlReader.GetAttribute("height"), out result4);
+							float.TryParse(xmlReader.GetAttribute("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+							float.TryParse(xmlReader.GetAttribute("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out result2);
+							float.TryParse(xmlReader.GetAttribute("width"), NumberStyles.Float, CultureInfo.InvariantCulture, out result3);
+							float.TryParse(xmlReader.GetAttribute("height"), NumberStyles.Float, CultureInfo.InvariantCulture, out result4);
 							systems[i].locators[systems[i].locatorCount - 1].name = array[0];
 							systems[i].locators[systems[i].locatorCount - 1].size = new Vector2(result3, result4);
 							if (result3 == 0f && result4 == 0f)
@@ -132,7 +133,7 @@ public static class SolarSystems
 						{
 							if (attribute2.Equals("Gravity"))
 							{
-								float gravity = float.Parse(xmlReader.GetAttribute("value"));
+								float gravity = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 								systems[i].planet[num2].gravity = gravity;
 							}
 							else if (attribute2.Equals("Type"))
@@ -191,17 +192,17 @@ public static class SolarSystems
 							}
 							else if (attribute3.Equals("Angle"))
 							{
-								float angle = float.Parse(xmlReader.GetAttribute("value"));
+								float angle = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 								systems[i].locators[systems[i].locatorCount - 1].angle = angle;
 							}
 							else if (attribute3.Equals("Power"))
 							{
-								float power = float.Parse(xmlReader.GetAttribute("value"));
+								float power = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 								systems[i].locators[systems[i].locatorCount - 1].power = power;
 							}
 							else if (attribute3.Equals("Random"))
 							{
-								float random = float.Parse(xmlReader.GetAttribute("value"));
+								float random = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 								systems[i].locators[systems[i].locatorCount - 1].random = random;
 							}
 							else if (attribute3.Equals("Type"))
@@ -233,7 +234,7 @@ public static class SolarSystems
 				for (int k = 0; k < array3.Length; k++)
 				{
 					string[] array4 = array3[k].Split(",".ToCharArray());
-					systems[i].locators[systems[i].locatorCount - 1].polylinePoints[k] = new Vector2(float.Parse(array4[0]), 0f - float.Parse(array4[1])) * 2f;
+					systems[i].locators[systems[i].locatorCount - 1].polylinePoints[k] = new Vector2(float.Parse(array4[0], CultureInfo.InvariantCulture), 0f - float.Parse(array4[1], CultureInfo.InvariantCulture)) * 2f;
 				}
 			}
 			systems[i].planetCount = num + 1;

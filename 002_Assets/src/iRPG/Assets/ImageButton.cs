@@ -347,7 +347,7 @@ public class ImageButton : UiEntityBase
 			// menu
 			if (show)
 			{
-				m_entityEngine.setEntityVisualScale(m_entityId, m_scale);
+				m_entityEngine.setEntityVisualScale(m_entityId, 1f);
 			}
 			// scene
 			else

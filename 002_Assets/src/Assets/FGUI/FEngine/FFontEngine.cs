@@ -290,7 +290,10 @@ public class FFontEngine
             {
                 uint letterId = _string[i];
 
-                stringAngle += s_fontsProperties[m_properties].Characters[letterId].xAdvance * engineScale;
+                if (s_fontsProperties[m_properties].Characters.ContainsKey(letterId))
+                {
+                    stringAngle += s_fontsProperties[m_properties].Characters[letterId].xAdvance * engineScale;
+                }
             }
 
             // For align left, the starting angle needs to be the position angle, then no need to add/subtract anything
@@ -319,10 +322,15 @@ public class FFontEngine
 
                 foreach (uint letterId in _string)
                 {
+                    if (!s_fontsProperties[m_properties].Characters.ContainsKey(letterId))
+                    {
+                        continue;
+                    }
+
                     float stepAngle = unitAngle * (s_fontsProperties[m_properties].Characters[letterId].xAdvance * m_charSpacingScale * engineScale);
                     float halfCenterAngle = unitAngle * ((s_fontsProperties[m_properties].Characters[letterId].offsetX + s_fontsProperties[m_properties].Characters[letterId].width * 0.5f) * engineScale);
                     float letterHeight = (s_fontsProperties[m_properties].LineHeight - s_fontsProperties[m_properties].Characters[letterId].offsetY - s_fontsProperties[m_properties].Characters[letterId].height * 0.5f) * engineScale;
-                    letterHeight -= s_fontsProperties[m_properties].LineHeight * 0.5f;
+                    letterHeight -= s_fontsProperties[m_properties].LineHeight * 0.5f * engineScale;
 
                     if (flipped)
                     {
@@ -412,7 +420,7 @@ public class FFontEngine
 
             int numberOfLines = lines.GetLength(0);
 
-            float height = numberOfLines * s_fontsProperties[m_properties].LineHeight * engineScale;
+            float height = numberOfLines * s_fontsProperties[m_properties].LineHeight * engineScale * m_lineHeightScale;
 
             if (yAlign == FAlign.CENTER)
             {

@@ -491,7 +491,8 @@ public class MainMenuState : State
 			if (ControllerMapping.selectedButton.Equals ("m_sfxToggleButton")
 			    || ControllerMapping.selectedButton.Equals ("m_musicToggleButton")
 			    || ControllerMapping.selectedButton.Equals ("m_optionButton")
-			    || ControllerMapping.selectedButton.Equals ("m_infoButton")) {
+			    || ControllerMapping.selectedButton.Equals ("m_infoButton")
+			    || ControllerMapping.selectedButton.Equals ("m_controllerHelpButton")) {
 				ControllerMapping.selectedButton = "m_optionButton";
 			}
 

@@ -36,7 +36,7 @@ public class MenuSelectMission : UiEntityBase
 
     public SelectMissionButton addBasicButton(Vector2 pos, float scale, float buttonYScale, bool useBadge, int badgeNumber, SpriteFrame symbol, int wonStars, bool missionUnlocked)
     {
-        m_buttonOffset[m_buttonCount] = pos;
+        m_buttonOffset[m_buttonCount] = pos + m_autoOffset;
 
         m_buttons[m_buttonCount] = new SelectMissionButton(FrameData.get(symbol), m_pos + pos + m_autoOffset, m_scale, m_entityEngine, m_spriteEngine, FAlign.CENTER, FAlign.CENTER, false, wonStars);
 
@@ -138,6 +138,12 @@ public class MenuSelectMission : UiEntityBase
         {
             m_buttons[a].destroy();
             m_buttons[a] = null;
+        }
+
+        if (m_chestButton != null)
+        {
+            m_chestButton.destroy();
+            m_chestButton = null;
         }
     }
 }

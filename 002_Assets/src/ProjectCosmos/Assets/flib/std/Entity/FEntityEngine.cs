@@ -181,7 +181,7 @@ public class FEntityEngine
 		{
 			if ( true == m_entities[i].alive && m_entities[i].hasVisualData && m_entities[i].visualData.gameObject != null &&
 			     null != m_entities[i].visualData.gameObject.GetComponent<ParticleEmitter>() )
-				m_entities[i].visualData.gameObject.GetComponent<ParticleEmitter>().enabled = pause;
+				m_entities[i].visualData.gameObject.GetComponent<ParticleEmitter>().enabled = !pause;
 		}
 	}
 
@@ -192,7 +192,10 @@ public class FEntityEngine
 	public void removeEntity ( int id )
 	{
 		if ( id < 0 )
+		{
 			Debug.LogError( "Trying to remove non-existing entity!" );
+			return;
+		}
 		if ( null != m_entities && m_entities[id].alive )
 		{
 			m_entities[id].alive = false;
@@ -780,8 +783,15 @@ public class FEntityEngine
 		if ( null != m_entities[id].visualData.gameObject )
 		{
 			UnityEngine.Object.Destroy( m_entities[id].visualData.gameObject );
-			m_entities[id].visualData.gameObject = UnityEngine.Object.Instantiate( gameObject, m_entities[id].position, Quaternion.identity ) as GameObject;
+			if ( gameObject == null )
+				m_entities[id].visualData.gameObject = new GameObject( "Ent. " + id + " gameObject" );
+			else
+				m_entities[id].visualData.gameObject = UnityEngine.Object.Instantiate( gameObject, m_entities[id].position, Quaternion.identity ) as GameObject;
 			m_entities[id].visualData.m_transform = m_entities[id].visualData.gameObject.transform;
+			m_entities[id].visualData.m_transform.position = m_entities[id].position;
+			m_entities[id].visualData.gameObject.layer = m_layer;
+			m_entities[id].renderer = m_entities[id].visualData.gameObject.GetComponent<Renderer>();
+			setEntityVisualScale( id, m_entities[id].visualData.scale );
 		}
 	}
 
@@ -818,6 +828,10 @@ public class FEntityEngine
 		// Create entity visuals if needed
 		if ( !m_entities[id].hasVisualData )
 			initEntityVisuals( id );
+
+		// Replace the current game object, if any
+		if ( null != m_entities[id].visualData.gameObject )
+			UnityEngine.Object.Destroy( m_entities[id].visualData.gameObject );
 
 		// Instantiate the game object
 		Vector3 spawnPos = m_entities[id].position;

@@ -12,7 +12,7 @@ public class StarMapSystem : UiEntityBase {
 	public int m_lockFgSpriteId = -1;
 	public int m_textLastWorldSpriteId = -1;
 
-	int nameTextId;
+	int nameTextId = -1;
 	
 	public Vector2 m_offset;
 	
@@ -47,7 +47,7 @@ public class StarMapSystem : UiEntityBase {
 			m_isLocked = !Main.IsDemoModeEnabled() && (Options.stat_starCount < m_system.neededStarCount);
 			m_isLastWorld = false;
 			if (id == 11) {
-				Main.s_isLastLevelUnlocked = m_isLocked;
+				Main.s_isLastLevelUnlocked = !m_isLocked;
 			}
 		}
 		
@@ -151,12 +151,16 @@ public class StarMapSystem : UiEntityBase {
 		}
 		if (scale) {
 			canScroll = true;
-			m_planetNameFontEngine.setStringColor(nameTextId, HexToColor("CC00FF"));
-			m_planetNameFontEngine.setStringScale(nameTextId, 1.2f);
+			if (nameTextId >= 0) {
+				m_planetNameFontEngine.setStringColor(nameTextId, HexToColor("CC00FF"));
+				m_planetNameFontEngine.setStringScale(nameTextId, 1.2f);
+			}
 		} else {
 			canScroll = false;
-			m_planetNameFontEngine.setStringColor(nameTextId, HexToColor("FFFFFF"));
-			m_planetNameFontEngine.setStringScale(nameTextId, 1);
+			if (nameTextId >= 0) {
+				m_planetNameFontEngine.setStringColor(nameTextId, HexToColor("FFFFFF"));
+				m_planetNameFontEngine.setStringScale(nameTextId, 1);
+			}
 		}
 	}
 	
