@@ -255,4 +255,21 @@ public class PlayMissionTests : MissionTest
 		Assert.Equal("Moon", SolarSystems.systems[0].planet[1].name);
 		Assert.Equal(moon, SolarSystems.systems[0].planet[1].pos);
 	}
+
+	[Fact]
+	public void TheCameraSetupsAreSortedByTheirScreenDiagonalsEvenWhenLessThanAnInchApart()
+	{
+		RunFrames(2);
+		System.Collections.Generic.List<GameDataBank.CameraConfigurationClass> setups = GameDataBank.Instance.DevicesConfiguration.CameraConfigurations;
+		GameDataBank.CameraConfigurationClass phone = new GameDataBank.CameraConfigurationClass();
+		typeof(GameDataBank.CameraConfigurationClass).GetField("m_maxDiagonal", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(phone, setups[0].MaxDiagonal - 0.5f);
+		setups.Add(phone);
+		GameDataBank.Instance.SendMessage("Awake");
+		Assert.Same(phone, setups[0]);
+		for (int i = 1; i < setups.Count; i++)
+		{
+			Assert.True(setups[i - 1].MaxDiagonal < setups[i].MaxDiagonal);
+		}
+		setups.Remove(phone);
+	}
 }

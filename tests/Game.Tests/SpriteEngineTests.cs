@@ -42,6 +42,12 @@ public class SpriteEngineTests : PlayerTest
 		Assert.Equal(new Vector2(0.125f, 0.625f), uv[first + 2]);
 		Assert.Equal(Color.red, m_engine.m_mesh.colors[first + 3]);
 
+		// faded, then tinted without alpha: it stays faded
+		m_engine.setSpriteAlpha(id, 0.25f);
+		m_engine.setSpriteColor(id, Color.green, false);
+		m_engine.update();
+		Assert.Equal(new Color(0f, 1f, 0f, 0.25f), m_engine.m_mesh.colors[first]);
+
 		m_engine.setSpriteVisibility(id, false);
 		m_engine.update();
 		Assert.All(Quad(id), v => Assert.Equal(Vector3.zero, v));
@@ -60,5 +66,65 @@ public class SpriteEngineTests : PlayerTest
 		Assert.Equal(3, m_engine.m_sprites[front].vertDataId);
 		Near(new Vector3(-95f, 5f, 0f), m_engine.m_mesh.vertices[0]);
 		Near(new Vector3(105f, 5f, 0f), Quad(front)[0]);
+	}
+
+	[Fact]
+	public void ASpriteTakenFromItsParentOrPutWithItsChildrenUnderAnotherIsStillRedrawn()
+	{
+		int parent = m_engine.addSprite(new Vector3(0f, 0f, 0f), new FFrame(0, 0, 10, 10));
+		int child = m_engine.addSprite(new Vector3(50f, 0f, 0f), new FFrame(0, 0, 10, 10));
+		int grandchild = m_engine.addSprite(new Vector3(80f, 0f, 0f), new FFrame(0, 0, 10, 10));
+		m_engine.addChildToSprite(parent, child);
+		m_engine.update();
+		m_engine.removeChildFromSprite(parent, child);
+		m_engine.setSpritePosition(child, new Vector3(60f, 0f, 0f), false);
+		m_engine.update();
+		Near(new Vector3(65f, 5f, 0f), Quad(child)[0]);
+
+		// the child with a child of its own put under the first sprite: a change to the grandchild is drawn
+		m_engine.addChildToSprite(child, grandchild);
+		m_engine.addChildToSprite(parent, child);
+		m_engine.update();
+		m_engine.setSpriteScale(grandchild, 2f);
+		m_engine.update();
+		Near(new Vector3(90f, 10f, 0f), Quad(grandchild)[0]);
+	}
+
+	[Fact]
+	public void AResizedMeshKeepsAnimatingAndACleanedEngineForgetsItsTweens()
+	{
+		Camera cam = new GameObject("Camera").AddComponent<Camera>();
+		FSpriteEngine engine = new FSpriteEngine(new Material((Shader)null), cam, 8, 4, 256, 128, true, true);
+		AnimStrip[] strips = FAnimSupport.stripStorage;
+		AnimStrip blink = new AnimStrip();
+		blink.frameCount = 2;
+		blink.loops = -1;
+		blink.animStyle = AnimStyle.LOOP;
+		blink.frames = new FFrame[] { new FFrame(0, 0, 10, 10), new FFrame(10, 0, 10, 10) };
+		blink.frameTime = new int[] { 1, 1 };
+		FAnimSupport.stripStorage = new AnimStrip[] { blink };
+		try
+		{
+			int first = engine.addSprite(Vector3.zero, new FFrame(0, 0, 10, 10));
+			int animated = engine.addSprite(Vector3.zero, new FFrame(0, 0, 10, 10));
+			engine.setSpriteAnimation(animated, 0);
+			engine.update();
+			engine.removeSprite(first);
+			engine.update();
+			Assert.Equal(4, engine.m_mesh.uv.Length);
+		}
+		finally
+		{
+			FAnimSupport.stripStorage = strips;
+		}
+
+		int tweened = engine.addSprite(Vector3.zero, new FFrame(0, 0, 10, 10));
+		engine.addTweenToSprite(tweened, TweenProperty.position, TweenStyle.linear, Vector3.zero, new Vector3(100f, 0f, 0f), 1f);
+		engine.clear();
+		int fresh = engine.addSprite(new Vector3(5f, 5f, 0f), new FFrame(0, 0, 10, 10));
+		Assert.Equal(tweened, fresh);
+		RunFrames(1);
+		engine.update();
+		Assert.Equal(new Vector3(5f, 5f, 0f), engine.m_sprites[fresh].globalPos);
 	}
 }

@@ -517,7 +517,7 @@ public class GameDataBank : MonoBehaviour
 
     void Awake()
     {
-        m_devicesConfiguration.CameraConfigurations.Sort((CameraConfigurationClass p_camConf1, CameraConfigurationClass p_camConf2) => { return Mathf.CeilToInt(p_camConf1.MaxDiagonal - p_camConf2.MaxDiagonal); });
+        m_devicesConfiguration.CameraConfigurations.Sort((CameraConfigurationClass p_camConf1, CameraConfigurationClass p_camConf2) => { return p_camConf1.MaxDiagonal.CompareTo(p_camConf2.MaxDiagonal); });
     }
 
     #endregion

@@ -283,6 +283,11 @@ public class FSpriteEngine {
                 m_UVs = new Vector2[m_aliveSprites * 4];
                 m_triIndices = new int[m_aliveSprites * 6];
 
+                // vert data ids are given anew by the geometry update below
+                for (int i = 0; i < m_maxSpriteAmount; i++) {
+                    m_sprites[i].vertDataId = -1;
+                }
+
                 m_vertsChanged = false;
                 m_uvsChanged = false;
                 m_colorsChanged = false;
@@ -591,6 +596,7 @@ public class FSpriteEngine {
         if (m_sprites != null) {
             for (int i = 0; i < m_maxSpriteAmount; i++) {
                 m_sprites[i].alive = false;
+                m_sprites[i].tweenAmount = 0;
                 if (!m_useDynamicMeshResizing) {
                     int vertId = m_sprites[i].vertDataId * 4;
                     for (int j = 0; j < 4; j++) {
@@ -779,6 +785,7 @@ public class FSpriteEngine {
         } else {
             m_sprites[childId].firstParent = m_sprites[id].firstParent;
         }
+        setChildrenFirstParent(childId, m_sprites[childId].firstParent);
 
         if (m_sprites[childId].p_inheritParentColor) {
             setSpriteColor(childId, m_sprites[id].color, false);
@@ -817,6 +824,10 @@ public class FSpriteEngine {
                     m_sprites[id].children[i] = -1;
                     m_sprites[id].childAmount--;
                     remove = false;
+                    m_sprites[childId].parent = -1;
+                    m_sprites[childId].firstParent = -1;
+                    setChildrenFirstParent(childId, childId);
+                    setGeometryUpdateFlag(childId);
                 }
             } else {
                 m_sprites[id].children[i - 1] = m_sprites[id].children[i];
@@ -824,6 +835,14 @@ public class FSpriteEngine {
         }
         if (!remove) {
             m_sprites[id].children[m_sprites[id].childAmount] = -1;
+        }
+    }
+
+    // set the first sprite in the hierarchy for all the children of a sprite, and their children
+    private void setChildrenFirstParent(int id, int firstParent) {
+        for (int i = 0; i < m_sprites[id].childAmount; i++) {
+            m_sprites[m_sprites[id].children[i]].firstParent = firstParent;
+            setChildrenFirstParent(m_sprites[id].children[i], firstParent);
         }
     }
 
@@ -1007,10 +1026,10 @@ public class FSpriteEngine {
             int geometryId = m_sprites[id].vertDataId * 4;
 
             // apply colors to the mesh
-            m_colors[geometryId] = color;
-            m_colors[geometryId + 1] = color;
-            m_colors[geometryId + 2] = color;
-            m_colors[geometryId + 3] = color;
+            m_colors[geometryId] = m_sprites[id].color;
+            m_colors[geometryId + 1] = m_sprites[id].color;
+            m_colors[geometryId + 2] = m_sprites[id].color;
+            m_colors[geometryId + 3] = m_sprites[id].color;
             m_colorsChanged = true;
         }
 
