@@ -107,6 +107,16 @@ public class MenuTests : GameTest
 		RunFrames(2);
 		Key(KeyCode.DownArrow);
 		Assert.Equal("m_shopButton", ControllerMapping.selectedButton);
+
+		// the d-pad without the stick: a direction counts once a press, and again after it is let go
+		Input.SimulateAxis("DPadHorizontal", -1f);
+		Assert.True(ControllerMapping.isKeyDown(ControllerMapping.DPAD_LEFT, false));
+		Assert.False(ControllerMapping.isKeyDown(ControllerMapping.DPAD_LEFT, false));
+		Input.SimulateAxis("DPadHorizontal", 0f);
+		Assert.False(ControllerMapping.isKeyDown(ControllerMapping.DPAD_LEFT, false));
+		Input.SimulateAxis("DPadHorizontal", -1f);
+		Assert.True(ControllerMapping.isKeyDown(ControllerMapping.DPAD_LEFT, false));
+		Input.SimulateAxis("DPadHorizontal", 0f);
 	}
 
 	[Fact]

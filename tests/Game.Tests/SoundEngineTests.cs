@@ -20,6 +20,15 @@ public class SoundEngineTests : PlayerTest
 
 		Assert.Equal(0, engine.m_soundsAlive);
 		Assert.Equal(1, engine.m_loopSoundsAlive);
-		Assert.True(engine.playSound(clip, 1f, false) >= 0);
+		int paused = engine.playSound(clip, 1f, false);
+		Assert.True(paused >= 0);
+
+		// a paused sound is kept until resumed
+		engine.pauseSound(paused);
+		RunFrames(60);
+		engine.update();
+		Assert.True(engine.m_sounds[paused].alive);
+		engine.resumeSound(paused);
+		Assert.True(engine.m_sounds[paused].channel.isPlaying);
 	}
 }

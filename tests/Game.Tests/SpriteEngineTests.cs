@@ -127,4 +127,21 @@ public class SpriteEngineTests : PlayerTest
 		engine.update();
 		Assert.Equal(new Vector3(5f, 5f, 0f), engine.m_sprites[fresh].globalPos);
 	}
+
+	[Fact]
+	public void AParticleThatGetsNoSpriteGivesBackItsPlace()
+	{
+		FParticleEngine particles = new FParticleEngine(2, m_engine);
+		int[] sprites = new int[4];
+		for (int i = 0; i < sprites.Length; i++)
+		{
+			sprites[i] = m_engine.addSprite(Vector3.zero, new FFrame(0, 0, 10, 10));
+		}
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Equal(-1, particles.createParticle(new FFrame(0, 0, 4, 4), 1f, Vector2.zero, Vector2.one, Vector2.zero, 100f, 60, 0));
+		}
+		m_engine.removeSprite(sprites[0]);
+		Assert.True(particles.createParticle(new FFrame(0, 0, 4, 4), 1f, Vector2.zero, Vector2.one, Vector2.zero, 100f, 60, 0) >= 0);
+	}
 }

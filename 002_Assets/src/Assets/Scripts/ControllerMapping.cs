@@ -308,6 +308,19 @@ public class ControllerMapping{
 				}
 			
 		}
+		else
+		{
+			if(dpadX < 0.1f && dpadX > -0.1f)
+			{
+				bDpadLeft = false;
+				bDpadRight = false;
+			}
+			if(dpadY < 0.1f && dpadY > -0.1f)
+			{
+				bDpadUp = false;
+				bDpadDown = false;
+			}
+		}
 
 
 		//D-Pad

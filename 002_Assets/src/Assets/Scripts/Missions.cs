@@ -623,7 +623,7 @@ public static class Missions
 
     public static int getReplayCount(int solarSystem, int mId, int starValue)
     {
-        int ret = PlayerPrefs.GetInt(getMissionIdString(loadedMissionPack, mId) + "_replayedCount_" + starValue, 1);
+        int ret = PlayerPrefs.GetInt(getMissionIdString(solarSystem + 1, mId) + "_replayedCount_" + starValue, 1);
         return ret;
     }
 

@@ -74,6 +74,9 @@ public class FParticleEngine
 
                 return pId;
             }
+
+            m_freeList[m_freeCount] = pId;
+            m_freeCount++;
         }
 
         return -1;

@@ -75,6 +75,7 @@ public class FSoundEngine
         m_sounds[freeSoundSlot].alive = true;
         m_sounds[freeSoundSlot].looping = loop;
         m_sounds[freeSoundSlot].tag = tag;
+        m_sounds[freeSoundSlot].paused = false;
 
         m_sounds[freeSoundSlot].channel.loop = loop;
         m_sounds[freeSoundSlot].channel.clip = clip;
@@ -98,6 +99,7 @@ public class FSoundEngine
         if (m_sounds[id].channel.isPlaying)
         {
             m_sounds[id].channel.Pause();
+            m_sounds[id].paused = true;
         }
     }
 
@@ -107,6 +109,7 @@ public class FSoundEngine
         {
             m_sounds[id].channel.Play();
         }
+        m_sounds[id].paused = false;
     }
 
     public void pauseAllSounds()
@@ -261,7 +264,7 @@ public class FSoundEngine
             {
                 numberOfAliveSounds++;
 
-                if (!m_sounds[a].channel.isPlaying && !m_sounds[a].looping)
+                if (!m_sounds[a].channel.isPlaying && !m_sounds[a].looping && !m_sounds[a].paused)
                 {
                     removeSound(a);
                     continue;

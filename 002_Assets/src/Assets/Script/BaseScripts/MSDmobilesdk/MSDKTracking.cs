@@ -228,7 +228,9 @@ public static class MSDKTracking
 		}
 
 		string[] checkm = time.ToString().Split('.');
-		checkm[checkm.Length - 1] = checkm[checkm.Length - 1].Substring(0, 2);
+		if (time.Ticks % TimeSpan.TicksPerSecond != 0) {
+			checkm[checkm.Length - 1] = checkm[checkm.Length - 1].Substring(0, 2);
+		}
 		string timeUpdate = String.Join(".", checkm);
 
 		return timeUpdate;
