@@ -95,6 +95,7 @@ public sealed class LoopbackServer : IDisposable
 		}
 		catch (HttpListenerException)
 		{
+			m_listener.Close();
 			return null;
 		}
 	}

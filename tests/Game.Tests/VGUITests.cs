@@ -73,6 +73,18 @@ public class VGUITests : PlayerTest
 		Assert.Equal(new[] { "page 1" }, m_recorder.m_received);
 		Assert.InRange(scroller.transform.position.x, -10.1f, -9.9f);
 		Assert.False(scroller.pages[0].activeSelf);
+
+		// the last page hidden: the first, hidden only for display, still counts
+		scroller.setPageVisible(scroller.pages[2], false, true);
+		Assert.Equal(1, scroller.maxSteps);
+		Assert.Equal(10f, scroller.pages[1].transform.localPosition.x);
+
+		// the page shown removed while it is the last: the container goes back to the one before
+		scroller.removePage(scroller.pages[2]);
+		scroller.removePage(scroller.pages[1]);
+		Assert.Equal(0, scroller.getCurrentStep());
+		RunFrames(60);
+		Assert.InRange(scroller.transform.position.x, -0.1f, 0.1f);
 	}
 
 	[Fact]

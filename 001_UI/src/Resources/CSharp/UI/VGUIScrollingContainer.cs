@@ -34,6 +34,7 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 	private bool afterEnable = false;
 	private int startAmount = 0;
 	private int pageCount = 0;
+	private System.Collections.Generic.List<GameObject> hiddenPages = new System.Collections.Generic.List<GameObject>();	// hidden by setPageVisible, not only for display
 
 	public bool useGestures = true;
 
@@ -273,6 +274,11 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 
 				pages = tempPages;
 				maxSteps = tempPages.Length - 1;
+
+				if(currentStep > maxSteps)
+					setCurrentStep(maxSteps, true);
+				if(lastStep > maxSteps)
+					lastStep = maxSteps;
 				break;
 			}
 		}
@@ -288,6 +294,11 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 		{
 			if(page == pages[realIndex])
 			{
+				if(visible)
+					hiddenPages.Remove(page);
+				else if(!hiddenPages.Contains(page))
+					hiddenPages.Add(page);
+
 				if(page.active == visible)
 					break;
 
@@ -301,7 +312,7 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 
 		foreach(GameObject nPage in pages)
 		{
-			if(nPage.active == visibilityBool)
+			if(!hiddenPages.Contains(nPage) == visibilityBool)
 			{
 				if(reorder)
 					pages[realIndex2].transform.localPosition = new Vector3(index * oneStepLength, 0, 0);
@@ -409,6 +420,9 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 	
 	public virtual void FingerGestureOnDragMove(int fingerIndex, Vector2 fingerPos, Vector2 delta)
     {
+        if(fingerIndex != 0 || !dragging)
+			return;
+		
 		float amount = (fingerPos - dragStartPos).magnitude;
 		
 		if(amount > (Screen.width * 0.07f))

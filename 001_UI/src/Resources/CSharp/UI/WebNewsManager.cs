@@ -230,10 +230,17 @@ public class WebNewsManager : MonoBehaviour
 	{
 		System.CharEnumerator se = html.GetEnumerator();
 		
-		while(se.MoveNext())
+		try
 		{
-			if(se.Current == '<')
-				parseTag(se);
+			while(se.MoveNext())
+			{
+				if(se.Current == '<')
+					parseTag(se);
+			}
+		}
+		catch(System.InvalidOperationException)
+		{
+			// the page ended inside a tag or the version's text
 		}
 
 		return tempVersion;
