@@ -320,7 +320,7 @@ public class InfoConsole : MonoBehaviour
                 currentY += m_lineHeight;
             }
 
-            GUI.color = m_categoryColors[(int)category];
+            GUI.color = (int)category < m_categoryColors.Length ? m_categoryColors[(int)category] : Color.white;
 
             bool previousActive = m_currentCategories[category];
             bool active = GUI.Toggle(new Rect(10f + ((i % linesCount) * 100f), currentY, 100f, m_lineHeight), previousActive, category.ToString());
@@ -373,7 +373,7 @@ public class InfoConsole : MonoBehaviour
         currentY = 0f;
         foreach (KeyValuePair<InfoConsoleCategory, string> log in m_logs) {
             if (m_currentCategories[log.Key]) {
-               m_lineStyle.normal.textColor = m_categoryColors[(int)log.Key];
+               m_lineStyle.normal.textColor = (int)log.Key < m_categoryColors.Length ? m_categoryColors[(int)log.Key] : Color.white;
 
                 float height = m_lineHeight;
                 height += (log.Value.Split(new char[]{'\n'}).Length - 1) * m_lineHeight;

@@ -278,7 +278,7 @@ public class FuelMeter : UiEntityBase
 			emitParticles(1, fillHeight * 0.2f, fillHeight, height);
 		}
 
-		m_particleEngine.setActiveArea(new Rect(pos.x - bgFrame.width * 0.5f * m_scale, pos.y + (fillPos.y + 2 + fillHeight*0.5f) * m_scale, bgFrame.width * m_scale, fillHeight + 4 * m_scale));
+		m_particleEngine.setActiveArea(new Rect(pos.x - bgFrame.width * 0.5f * m_scale, pos.y + (fillPos.y + 2 + fillHeight*0.5f) * m_scale, bgFrame.width * m_scale, (fillHeight + 4) * m_scale));
 
     }
 

@@ -154,6 +154,7 @@ public class SplashState : State
 	
 	public override void exit()
 	{
+		MSDK.testABC -= testABC;
         m_vallaraSpriteEngine.destroy();
         m_vallaraSpriteEngine = null;
 

@@ -471,7 +471,7 @@ public class Planet : IEntityLogic {
 							}
 							amp = amp * amp * 1.3f * outOfSystemAmp;
 							amp *= Main.m_gameScene.m_flyingRabbid.m_gravityModifier;
-							float add = 70 / planet.m_gravityPointCount;
+							float add = 70f / planet.m_gravityPointCount;
 							if (!Main.m_gameScene.m_gravityEnabled) {
 								add *= 0.5f;
 							}

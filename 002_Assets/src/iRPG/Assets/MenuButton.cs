@@ -68,6 +68,7 @@ public class MenuButton : UiEntityBase
 
 	private float m_blinkSpeed = 5f;
 	private bool m_blink;
+	private bool m_blinkScaledUp;	// the scale tween of this blink's positive half has started
 
 	private HSound m_soundId = HSound.BUTTON;
 
@@ -106,11 +107,17 @@ public class MenuButton : UiEntityBase
 					m_fontEngine.setStringColor( textSpriteId, textBasicColor );
 				}
 			}
+			else if(scaleSpriteOnly)
+			{
+				m_spriteEngine.removeTweens( spriteId );
+				m_spriteEngine.setSpriteScale( spriteId, Main.m_globalSizeScale );
+			}
 			else
 			{
 				m_entityEngine.removeEntityTweens(m_entityId);  
                 m_entityEngine.setEntityVisualScale(m_entityId, a.x);
 			}
+			m_blinkScaledUp = false;
 		}
 	}
 
@@ -134,7 +141,7 @@ public class MenuButton : UiEntityBase
 		}
 		
 		// also set that text to blink with the other colors
-		if( textSpriteId >= 0 )
+		if( !p_blink && textSpriteId >= 0 )
 		{
 			m_fontEngine.setStringColor( textSpriteId, textBasicColor );
 		}
@@ -669,7 +676,8 @@ public class MenuButton : UiEntityBase
 					{
 						m_fontEngine.setStringColor( textSpriteId, textPressedColor );
 					}
-				}else{
+				}else if(!m_blinkScaledUp){
+					m_blinkScaledUp = true;
 					if(!scaleSpriteOnly)
 					{
 						m_entityEngine.removeEntityTweensWithProperty(m_entityId, TweenProperty.scale);
@@ -701,6 +709,7 @@ public class MenuButton : UiEntityBase
 				}
 				else
 				{
+					m_blinkScaledUp = false;
 					if(!scaleSpriteOnly)
 					{
 						m_entityEngine.removeEntityTweens(m_entityId);  

@@ -7,8 +7,8 @@ public class Jetpack : IEntityLogic
     private FEntityEngine m_entityEngine;
     private bool goTowardsMisse;
     private float goTowardMult;
-    private float s_attractSqrDistance = 10;
-    private float s_pickupSqrDistance = 5000;
+    private float s_attractSqrDistance = 5000;
+    private float s_pickupSqrDistance = 10;
 
     public Jetpack(Vector2 pos)
     {

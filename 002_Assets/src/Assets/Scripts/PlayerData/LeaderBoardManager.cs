@@ -133,10 +133,13 @@ public class LeaderBoardManager
 			return;
 		}
 
+		// a score the service refuses stays pending, for the next submission
+		List<LeaderBoardId> done = new List<LeaderBoardId>();
 		foreach (KeyValuePair<LeaderBoardId, long> kvp in m_pendingScores)
 		{
 			if (kvp.Value <= GetBestSentScore(kvp.Key))
 			{
+				done.Add(kvp.Key);
 				continue;
 			}
 			string leaderBoardId = getLeaderBoardID(kvp.Key);
@@ -145,13 +148,17 @@ public class LeaderBoardManager
 			{
 				PlayerPrefs.SetString(BEST_SCORE_KEY_PREFIX + kvp.Key.ToString(), kvp.Value.ToString());
 				InfoConsole.Log("Leaderboard " + leaderBoardId + ": " + kvp.Value, InfoConsoleCategory.LeaderBoards);
+				done.Add(kvp.Key);
 			}
 			else
 			{
 				Debug.LogError("Leaderboard " + leaderBoardId + " score not submitted: MSDK returned " + result.ToString());
 			}
 		}
-		m_pendingScores.Clear();
+		foreach (LeaderBoardId id in done)
+		{
+			m_pendingScores.Remove(id);
+		}
 	}
 
 	private static long GetBestSentScore(LeaderBoardId p_leaderBoard)

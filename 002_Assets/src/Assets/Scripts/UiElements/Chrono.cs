@@ -110,7 +110,7 @@ public class Chrono : MonoBehaviour
 		//reset chrono shader
 		m_gradientSpriteEngine.m_material.SetColor("_Emission", m_green);
 		m_gradientSpriteEngine.m_material.SetColor("_Color", m_green);
-		m_gradientSpriteEngine.m_material.SetFloat("Cutoff", 1 - Mathf.Lerp(0, 1.0f, m_changeColorDelay / m_fullChronoDelay));
+		m_gradientSpriteEngine.m_material.SetFloat("_Cutoff", 1 - Mathf.Lerp(0, 1.0f, m_changeColorDelay / m_fullChronoDelay));
 
 		m_gradientBackgroundSpriteEngine.m_material.SetColor("_Emission", m_grey);
 		m_gradientBackgroundSpriteEngine.m_material.SetColor("_Color", m_grey);

@@ -109,7 +109,7 @@ public class CoinCounter : UiEntityBase
 		if (p_updateOtherUiElements)
 		{
 			updateCount();
-			m_fontEngine.m_spriteEngine.setSpritePosition(m_textSpriteId, new Vector2(-75f + m_offsetX, 0), true);
+			m_fontEngine.m_spriteEngine.setSpritePosition(m_textSpriteId, new Vector2(-75f + m_offsetX + m_afterZoomoffsetX, 0), true);
 		}
 	}
 
@@ -126,7 +126,7 @@ public class CoinCounter : UiEntityBase
 		m_coins = Options.s_coins - m_fakeCoinsMalus;
 		string tText = m_coins.ToString();
 		m_fontEngine.updateDropShadowString(m_textSpriteId, tText, 1.0f, Colors.coinCounterText, FAlign.RIGHT, FAlign.CENTER);
-		m_spriteEngine.setSpritePosition(m_coinSpriteId, new Vector2(-m_fontEngine.getStringWidth(tText, 1.0f) - 100F + m_offsetX, 4), true);
+		m_spriteEngine.setSpritePosition(m_coinSpriteId, new Vector2(-m_fontEngine.getStringWidth(tText, 1.0f) - 100F + m_offsetX + m_afterZoomoffsetX, 4), true);
 	}
 
 	public void wobble()

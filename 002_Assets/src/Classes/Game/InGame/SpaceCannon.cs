@@ -213,6 +213,11 @@ public class SpaceCannon : IEntityLogic
 
     public void destroy()
     {
+        if (loopSound != -1)
+        {
+            Main.m_soundEngine.removeSound(loopSound);
+            loopSound = -1;
+        }
         m_entityEngine.removeEntity(m_entityId);
     }
 

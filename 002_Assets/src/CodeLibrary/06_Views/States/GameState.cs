@@ -911,12 +911,16 @@ public class GameState : State
 		{
 			m_throwRabbid.AddBlackHoleEffect(hole);
 		}
-		m_blackHoleTicks--;
-		if (m_blackHoleTicks == 0)
+		if (m_blackHoleTicks == 1)
 		{
-			// flies on along the pull, at its speed (the hole's lerp covers twice the distance a second)
+			// flies on along the pull, at its speed (the hole's lerp covers twice the distance a second); the stop ends
+			// the ticks, with or without the hole's entity
 			m_throwRabbid.m_rigidbody.velocity = m_blackHoleDirection * BLACK_HOLE_DISTANCE * 2f;
 			stopBlackHole();
+		}
+		else
+		{
+			m_blackHoleTicks--;
 		}
 	}
 

@@ -130,6 +130,7 @@ public static class MSDKTracking
         { 
             networkType=javaClass.CallStatic<string>("checknetworkStatus", activity) ?? "NA"; // no answer without the plugin: not available
         }
+        javaClass.Dispose();
     }
 
 
@@ -141,6 +142,7 @@ public static class MSDKTracking
         { 
             appVersion= javaClass.CallStatic<string>("getAppVersion", activity);
         }
+        javaClass.Dispose();
         return appVersion;
     }
 

@@ -306,7 +306,7 @@ public class StateMachine
 	{
 		if(m_previousState != null)
 		{
-			MSDKTracking.nextPage = m_previousState.ToString ();
+			MSDKTracking.previousPage = MSDKTracking.nextPage;
 			changeState(m_previousState);	
 		}
 	}

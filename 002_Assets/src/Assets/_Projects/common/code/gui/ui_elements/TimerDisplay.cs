@@ -50,7 +50,7 @@ public class TimerDisplay : UiEntityBase {
 		str = ToolBox.getTimeStringFromSeconds(Timer.TimerValue);
 		yOffset = 5;
 
-		if (m_textSpriteId < 0){
+		if (m_textSpriteId < 0 && !animatingOut){
 			  
 			m_textSpriteId = m_fontEngine.createString(str, m_pos + new Vector2(0, yOffset), scale, FAlign.CENTER, FAlign.BOTTOM);
 			m_entityEngine.addEntitySprite(m_entityId, m_textSpriteId, m_fontEngine.m_spriteEngine, true);
