@@ -107,12 +107,10 @@ public class VGUIButton : VGUIImageInvoker
 	
 	public virtual void OnMouseUp()
 	{
-		bool invokeOnMouseUpBoolean =  true;
-		
 		if(isContainerDragging())
 			return;
 		
-		if(invokeOnMouseUp == invokeOnMouseUpBoolean)
+		if(invokeOnMouseUp)
 		{
 			if(mouseDownInsideThisButton)
 				clickButton();

@@ -3,26 +3,26 @@ using UnityEngine;
 [System.Serializable]
 public class VGUIImage : VGUIElement {
 
-	private Renderer imageRendered;
+	private Renderer imageRenderer;
 
 
 	private void findRenderer()
 	{
-		if(imageRendered != null)		// already got it, lets skip
+		if(imageRenderer != null)		// already got it, lets skip
 			return;
 
-		imageRendered = this.GetComponent(typeof(Renderer)) as Renderer;
+		imageRenderer = this.GetComponent(typeof(Renderer)) as Renderer;
 
-		if(imageRendered == null)
-			imageRendered = this.GetComponentInChildren(typeof(Renderer)) as Renderer;
+		if(imageRenderer == null)
+			imageRenderer = this.GetComponentInChildren(typeof(Renderer)) as Renderer;
 
-		if(imageRendered == null)
+		if(imageRenderer == null)
 			Debug.LogError("VGUIImage does not have Renderer! " + name);
 	}
 
 	public virtual void setMaterial(Material to)
 	{
 		findRenderer();
-		imageRendered.material = to;
+		imageRenderer.material = to;
 	}
 }

@@ -287,7 +287,6 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 
 	public virtual void setPageVisible(GameObject page, bool visible, bool reorder)
 	{
-		bool visibilityBool = true;
 		int realIndex;
 
 		for(realIndex = 0;realIndex<pages.Length;realIndex++)
@@ -308,19 +307,19 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 		}
 		
 		int index = 0;
-		int realIndex2 = 0;
+		int realPageIndex = 0;
 
 		foreach(GameObject nPage in pages)
 		{
-			if(!hiddenPages.Contains(nPage) == visibilityBool)
+			if(!hiddenPages.Contains(nPage))
 			{
 				if(reorder)
-					pages[realIndex2].transform.localPosition = new Vector3(index * oneStepLength, 0, 0);
+					pages[realPageIndex].transform.localPosition = new Vector3(index * oneStepLength, 0, 0);
 					
 				++index;
 			}
 
-			++realIndex2;
+			++realPageIndex;
 		}
 
 		maxSteps = index - 1;
@@ -358,20 +357,20 @@ public class VGUIScrollingContainer : VGUIImageInvoker {
 			float xPos = t.position.x;
 			float stepPercent = stepSlideSpeed * Time.deltaTime;
 
-			t.position = new Vector3(xPos = xPos * (1 - stepPercent) + targetPos * stepPercent, t.position.y, t.position.z);
+			t.position = new Vector3(xPos * (1 - stepPercent) + targetPos * stepPercent, t.position.y, t.position.z);
 
 			scrollSpeed *= 1.0f - stiffness;
 		}
 
 		if(dragging)
 		{
-			float dragStartPos = t.localPosition.x;
+			float previousX = t.localPosition.x;
 
 			Vector3 touchWorld = GetWorldPos(Input.mousePosition);
 			float xPos = touchWorld.x + dragAnchorX;
 
 			t.position = new Vector3(xPos, t.position.y, t.position.z);
-			scrollSpeed += (dragStartPos - t.localPosition.x) * stiffness;
+			scrollSpeed += (previousX - t.localPosition.x) * stiffness;
 		}
 	}
 
