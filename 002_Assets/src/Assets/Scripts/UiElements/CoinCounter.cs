@@ -174,7 +174,7 @@ public class CoinCounter : UiEntityBase
 		{
 			if (m_button.active)
 			{
-				if (m_button.wasReleased || (GearShop.m_selectedCategory != 2 && ControllerMapping.isKeyDown("buttonY", true) || ControllerMapping.coinsControllReleased))
+				if (m_button.wasReleased || (GearShop.m_selectedCategory != GearShop.CATEGORY_COINS && ControllerMapping.isKeyDown("buttonY", true) || ControllerMapping.coinsControllReleased))
 				{	
 					if(!UiNotifications.popupOnScreen)
 					{
@@ -187,24 +187,24 @@ public class CoinCounter : UiEntityBase
 						{						
 							if(Main.m_menuScene.m_stateMachine.getCurrentState() != Main.m_menuScene.state_menuGear)
 							{
-								GearShop.m_selectedCategory = 2;
+								GearShop.m_selectedCategory = GearShop.CATEGORY_COINS;
 								Main.m_menuScene.m_stateMachine.changeState(Main.m_menuScene.state_menuGear);
 							}
 							else
 							{
-								GearShop.setActiveCategory(2);
+								GearShop.setActiveCategory(GearShop.CATEGORY_COINS);
 							}
 						}
 						else if (Main.m_sceneManager.getCurrentScene() == Main.m_gameScene)
 						{						
 							if(Main.m_gameScene.m_stateMachine.getCurrentState() != Main.m_gameScene.state_inGameGear)
 							{
-								GearShop.m_selectedCategory = 2;
+								GearShop.m_selectedCategory = GearShop.CATEGORY_COINS;
 								Main.m_gameScene.m_stateMachine.changeState(Main.m_gameScene.state_inGameGear);
 							}
 							else
 							{
-								GearShop.setActiveCategory(2);
+								GearShop.setActiveCategory(GearShop.CATEGORY_COINS);
 							}
 						}	
 					 }
