@@ -1,8 +1,8 @@
 // The names of the sprite frames: rectangles of the sprite sheets, looked up with FrameData.get.
 // Every value is explicit, because the code computes some of them:
 //   StarMapSystem draws solar system id (0..11) with (SpriteFrame)(104 + id), and the locked teaser with SOLAR_SYSTEM_ICON_13;
-//   MenuUpgradeGadget.getButtonNextItemFrame draws the next bat with (SpriteFrame)(143 + level) and the next jetpack
-//   with (SpriteFrame)(152 + level), level 0..8, i.e. SHOP_BAT_1..9 and SHOP_JETPACK_1..9 (item n is SHOP_BAT_n, 0-based).
+//   MenuUpgradeGadget.getButtonNextItemFrame draws the next bat with SHOP_BAT_1 + level and the next jetpack
+//   with SHOP_JETPACK_1 + level, level 0..8, i.e. SHOP_BAT_1..9 and SHOP_JETPACK_1..9 (item n is SHOP_BAT_n, 0-based).
 // Names built from strings: MISSON_BUTTON_NUMBER_<1..15> (MenuSelectMission, 15 buttons at most),
 // IGS_ITEM_<ConsumableItemId>[_SELECTED|_DISABLED] for every ConsumableItemId but UNDEFINED (BuyBoostsPanel),
 // SHOP_BAT_<n> and SHOP_JETPACK_<n> for the upgrade level n, 0..10 (MenuUpgradeGadget.updateInfo).

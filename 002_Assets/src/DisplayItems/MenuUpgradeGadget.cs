@@ -77,10 +77,10 @@ public class MenuUpgradeGadget : UiEntityBase
         FFrame r = new FFrame(0, 0, 0, 0);
         if (level < 9)
         {
-            r = FrameData.get((SpriteFrame)(152 + level));
+            r = FrameData.get(SpriteFrame.SHOP_JETPACK_1 + level);
             if (m_cat == UpgradeGadgetCategory.ARM)
             {
-                r = FrameData.get((SpriteFrame)(143 + level));
+                r = FrameData.get(SpriteFrame.SHOP_BAT_1 + level);
             }
         }
         return r;
