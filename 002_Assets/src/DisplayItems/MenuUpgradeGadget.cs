@@ -33,12 +33,12 @@ public class MenuUpgradeGadget : UiEntityBase
 
         if (m_entityId >= 0)
         {
-            FFrame temp = FrameData.get(SpriteFrame.SHOP_UPGRADE_BACKGROUND);
-            temp.flipX = cat == UpgradeGadgetCategory.ROCKET;
-            m_entityEngine.createEntitySprite(m_entityId, spriteEngine, new Vector2(temp.flipX ? 0 : 0, 65), temp);
+            FFrame backgroundFrame = FrameData.get(SpriteFrame.SHOP_UPGRADE_BACKGROUND);
+            backgroundFrame.flipX = cat == UpgradeGadgetCategory.ROCKET;
+            m_entityEngine.createEntitySprite(m_entityId, spriteEngine, new Vector2(backgroundFrame.flipX ? 0 : 0, 65), backgroundFrame);
 
             FFrame buttonFrame = FrameData.get(SpriteFrame.SHOP_BUY_UPGRADE_BUTTON);
-            Vector2 butPos = m_pos + new Vector2(temp.flipX ? -40 : 40, -155) * s * Main.m_globalSizeScale;
+            Vector2 butPos = m_pos + new Vector2(backgroundFrame.flipX ? -40 : 40, -155) * s * Main.m_globalSizeScale;
             m_button = new MenuButton(buttonFrame, butPos, s, m_entityEngine, m_spriteEngine, FAlign.CENTER, FAlign.CENTER, false);
             m_button.setOrder(-10);
             m_button.disableSound = true;

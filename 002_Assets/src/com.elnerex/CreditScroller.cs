@@ -38,8 +38,8 @@ public class CreditScroller : UiEntityBase
 
     public static void loadCredits() {
         string[] delimiter = { "\n" };
-        TextAsset tAList = Resources.Load("Credits") as TextAsset;
-        lines = tAList.text.Split(delimiter, StringSplitOptions.None);
+        TextAsset creditsAsset = Resources.Load("Credits") as TextAsset;
+        lines = creditsAsset.text.Split(delimiter, StringSplitOptions.None);
 
     }
 

@@ -42,11 +42,11 @@ public class DistanceMeter : UiEntityBase
 
 			m_entityEngine.createEntitySprite(m_entityId, m_spriteEngine, Vector2.zero, frame);
 
-            int textureId = m_fontEngine.createString("Distance".ToUpper(), m_pos + new Vector2(-80, 25), 0.45f);
+            int labelId = m_fontEngine.createString("Distance".ToUpper(), m_pos + new Vector2(-80, 25), 0.45f);
 
-            m_entityEngine.addEntitySprite(m_entityId, textureId, m_fontEngine.m_spriteEngine, true);
+            m_entityEngine.addEntitySprite(m_entityId, labelId, m_fontEngine.m_spriteEngine, true);
 
-            m_fontEngine.setStringColor(textureId, ToolBox.getDoubleColor(255,160,2,255));
+            m_fontEngine.setStringColor(labelId, ToolBox.getDoubleColor(255,160,2,255));
 			
 			textFieldId = m_fontEngine.createString(string.Empty,  m_pos + frame.offset, 0.85f);
 
