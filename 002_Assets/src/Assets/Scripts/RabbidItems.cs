@@ -170,40 +170,40 @@ public static class RabbidItems
 
 	public static GameObject addRocketPackToGameObject(Transform t, float scale)
 	{
-		Transform transform = ToolBox.SearchTransform(t, "loc_rocket");
-		GameObject obj = UnityEngine.Object.Instantiate(rocketPackPrefab);
-		obj.transform.parent = transform;
-		obj.transform.localScale = new Vector3(scale, scale, scale);
-		obj.transform.localPosition = new Vector3(0f, 0f, 0f);
-		obj.transform.forward = transform.transform.up;
-		obj.transform.localRotation = Quaternion.Euler(new Vector3(-90f, 0f, 0f));
-		return obj;
+		Transform rocketLocator = ToolBox.SearchTransform(t, "loc_rocket");
+		GameObject rocketPack = UnityEngine.Object.Instantiate(rocketPackPrefab);
+		rocketPack.transform.parent = rocketLocator;
+		rocketPack.transform.localScale = new Vector3(scale, scale, scale);
+		rocketPack.transform.localPosition = new Vector3(0f, 0f, 0f);
+		rocketPack.transform.forward = rocketLocator.transform.up;
+		rocketPack.transform.localRotation = Quaternion.Euler(new Vector3(-90f, 0f, 0f));
+		return rocketPack;
 	}
 
 	public static GameObject addBatToGameObject(Transform t, float scale)
 	{
-		Transform transform = ToolBox.SearchTransform(t, "loc_bat");
-		GameObject obj = UnityEngine.Object.Instantiate(batPrefab);
-		obj.transform.localScale = new Vector3(scale, scale, scale);
-		obj.transform.position = transform.transform.position;
-		obj.transform.parent = transform;
-		obj.transform.localRotation = Quaternion.Euler(new Vector3(-90f, 0f, 0f));
-		return obj;
+		Transform batLocator = ToolBox.SearchTransform(t, "loc_bat");
+		GameObject bat = UnityEngine.Object.Instantiate(batPrefab);
+		bat.transform.localScale = new Vector3(scale, scale, scale);
+		bat.transform.position = batLocator.transform.position;
+		bat.transform.parent = batLocator;
+		bat.transform.localRotation = Quaternion.Euler(new Vector3(-90f, 0f, 0f));
+		return bat;
 	}
 
 	public static GameObject addHatToGameObject(Transform t, float scale)
 	{
-		GameObject gameObject = null;
+		GameObject hat = null;
 		if (headGearPrefab != null)
 		{
-			Transform transform = ToolBox.SearchTransform(t, "loc_helmet");
-			gameObject = UnityEngine.Object.Instantiate(headGearPrefab);
-			gameObject.transform.parent = transform;
-			gameObject.transform.localScale = new Vector3(scale, scale, scale);
-			gameObject.transform.position = transform.transform.position;
-			gameObject.transform.localRotation = Quaternion.Euler(new Vector3(-90f, 0f, 0f));
+			Transform helmetLocator = ToolBox.SearchTransform(t, "loc_helmet");
+			hat = UnityEngine.Object.Instantiate(headGearPrefab);
+			hat.transform.parent = helmetLocator;
+			hat.transform.localScale = new Vector3(scale, scale, scale);
+			hat.transform.position = helmetLocator.transform.position;
+			hat.transform.localRotation = Quaternion.Euler(new Vector3(-90f, 0f, 0f));
 		}
-		return gameObject;
+		return hat;
 	}
 
 	public static void loadUpgradeScreenRabbit()
