@@ -245,7 +245,7 @@ public static class RabbidItems
 	{
 		if (selected)
 		{
-			return (int)(getPlayerSelectedBat() - 300);
+			return getPlayerSelectedBat() - GearId.GEAR_BAT;
 		}
 		int result = 0;
 		for (int i = 0; i < Config.batItemSteps.Length; i++)
@@ -262,7 +262,7 @@ public static class RabbidItems
 	{
 		if (selected)
 		{
-			return (int)(getPlayerSelectedRocket() - 301);
+			return getPlayerSelectedRocket() - GearId.GEAR_ROCKET;
 		}
 		int result = 0;
 		for (int i = 0; i < Config.rocketItemSteps.Length; i++)
@@ -281,7 +281,7 @@ public static class RabbidItems
 		{
 			return 6;
 		}
-		return (Options.stat_rocketLevel - 1) % 5 + 1;
+		return (Options.stat_rocketLevel - 1) % rocketLevels + 1;
 	}
 
 	public static int getCurrentBatLevel()
@@ -290,7 +290,7 @@ public static class RabbidItems
 		{
 			return 6;
 		}
-		return (Options.stat_powerLevel - 1) % 5 + 1;
+		return (Options.stat_powerLevel - 1) % batLevels + 1;
 	}
 
 	public static int getNextBatPrize()
