@@ -65,18 +65,16 @@ public class FxDataBank : MonoBehaviour
     {
 
         p_position.z = 0;
-        GameObject obj = (GameObject)Instantiate(p_fxPrefab, p_position, Quaternion.identity);
-
-        return obj;
+        return (GameObject)Instantiate(p_fxPrefab, p_position, Quaternion.identity);
     }
 
     private GameObject InstantiateFx(GameObject p_fxPrefab, Transform p_parent)
     {
-        GameObject obj = InstantiateFx(p_fxPrefab, p_parent.position);
-        Transform tfm = obj.transform;
+        GameObject fxObject = InstantiateFx(p_fxPrefab, p_parent.position);
+        Transform tfm = fxObject.transform;
         tfm.parent = p_parent;
         tfm.localPosition = Vector3.zero;
-        return obj;
+        return fxObject;
     }
 
     private GameObject PlayFx(GameObject p_fxPrefab, Vector3 p_position)
