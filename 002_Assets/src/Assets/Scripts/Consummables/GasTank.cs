@@ -51,11 +51,11 @@ public class GasTank : IEntityLogic
 
     private void setTankSize()
     {
-        float blackHoleModifier = 1.4f;
+        float tankScale = 1.4f;
 
-        ItemManager.Instance.applyItemEffect(ConsumableItemEffectType.FuelOrbSize, ref blackHoleModifier);
+        ItemManager.Instance.applyItemEffect(ConsumableItemEffectType.FuelOrbSize, ref tankScale);
 
-        m_entityEngine.setEntityPhysicalScale(m_entityId, blackHoleModifier);
+        m_entityEngine.setEntityPhysicalScale(m_entityId, tankScale);
     }
 
     public void update() 
