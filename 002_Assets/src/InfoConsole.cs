@@ -314,16 +314,16 @@ public class InfoConsole : MonoBehaviour
 
         // Categories
         int i = 0;
-        int linesCount = Mathf.Max(Mathf.FloorToInt((m_rect.width - 20f) / 100f), 1);
+        int categoriesPerLine = Mathf.Max(Mathf.FloorToInt((m_rect.width - 20f) / 100f), 1);
         foreach (InfoConsoleCategory category in Enum.GetValues(typeof(InfoConsoleCategory))) {
-            if (i % linesCount == 0) {
+            if (i % categoriesPerLine == 0) {
                 currentY += m_lineHeight;
             }
 
             GUI.color = (int)category < m_categoryColors.Length ? m_categoryColors[(int)category] : Color.white;
 
             bool previousActive = m_currentCategories[category];
-            bool active = GUI.Toggle(new Rect(10f + ((i % linesCount) * 100f), currentY, 100f, m_lineHeight), previousActive, category.ToString());
+            bool active = GUI.Toggle(new Rect(10f + ((i % categoriesPerLine) * 100f), currentY, 100f, m_lineHeight), previousActive, category.ToString());
 
             if (active != previousActive) {
                 bool allActive = true;
