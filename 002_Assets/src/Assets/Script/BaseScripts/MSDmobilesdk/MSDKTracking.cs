@@ -229,13 +229,11 @@ public static class MSDKTracking
 			return "00:00:00";
 		}
 
-		string[] checkm = time.ToString().Split('.');
+		string[] timeParts = time.ToString().Split('.');
 		if (time.Ticks % TimeSpan.TicksPerSecond != 0) {
-			checkm[checkm.Length - 1] = checkm[checkm.Length - 1].Substring(0, 2);
+			timeParts[timeParts.Length - 1] = timeParts[timeParts.Length - 1].Substring(0, 2);
 		}
-		string timeUpdate = String.Join(".", checkm);
-
-		return timeUpdate;
+		return String.Join(".", timeParts);
 	}
 
 
