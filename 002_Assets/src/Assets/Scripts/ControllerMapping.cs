@@ -58,8 +58,6 @@ public class ControllerMapping{
 	{
 
 		
-		string[] st = new string[]{"_"};
-		
 		if (gameStates.Count > 0 &&  gameStates.ContainsKey(_state)){
 			Debug.Log("Kellan state alread added....");
 			return;
@@ -436,29 +434,25 @@ public class ControllerMapping{
 
 	public static int getMogaKeyPressed()
 	{
-		var keycode=0;
-		return keycode;
+		return 0;
 
 	}
 
 	public static int getMogaKeyDown()
 	{
-		var keycode=0;
-		return keycode;
+		return 0;
 
 	}
 
 	public static float getMogaXaxis()
 	{
 
-		var Xaxis=0.0f;
-		return Xaxis;
+		return 0.0f;
 	}
 
 	public static float getMogaYaxis()
 	{
-		var Yaxis=0.0f;
-		return Yaxis; 
+		return 0.0f;
 	}
 
 	public static bool processMogaKeys(string key, int keyCode,bool considerLeftStick)
