@@ -100,7 +100,7 @@ public class SharingManager : MonoBehaviour
 		shareListeners.Clear();
 	}
 	
-	void twitterPost(object obj)
+	void twitterPost(object response)
 	{
 		if(GameData.LOG)
 			Debug.Log("posted to twitter");
