@@ -635,43 +635,43 @@ public class AchievementManager : MonoBehaviour
 
     public void IncrementBoostTracking(ConsumableItemId p_itemId)
     {
-        TrackingField m_itemTrackingField;
+        TrackingField itemTrackingField;
 
         switch (p_itemId)
         {
             case ConsumableItemId.BOOST_COIN_VALUE1: 
             case ConsumableItemId.BOOST_COIN_VALUE2:
 
-                m_itemTrackingField = TrackingField.BoughtCoinBoostCount;
+                itemTrackingField = TrackingField.BoughtCoinBoostCount;
                 break;
 
             case ConsumableItemId.BOOST_BAT1: 
             case ConsumableItemId.BOOST_BAT2:
 
-                m_itemTrackingField = TrackingField.BoughtBatBoostCount;
+                itemTrackingField = TrackingField.BoughtBatBoostCount;
                 break;
 
             case ConsumableItemId.BOOST_ROCKET1: 
             case ConsumableItemId.BOOST_ROCKET2:
 
-                m_itemTrackingField = TrackingField.BoughtJetpackBoostCount;
+                itemTrackingField = TrackingField.BoughtJetpackBoostCount;
                 break;
 
             case ConsumableItemId.COIN_MAGNET:
 
-                m_itemTrackingField = TrackingField.BoughtMagnetBoostCount;
+                itemTrackingField = TrackingField.BoughtMagnetBoostCount;
                 break;
 
             case ConsumableItemId.BIG_FUEL_ORBS:
 
-                m_itemTrackingField = TrackingField.BoughtFuelBoostCount;
+                itemTrackingField = TrackingField.BoughtFuelBoostCount;
                 break;
 
             default: return;
 
         }
 
-        IncrementTrackingField(m_itemTrackingField);
+        IncrementTrackingField(itemTrackingField);
 
     }
 
@@ -1024,10 +1024,10 @@ public class AchievementManager : MonoBehaviour
 
     private void CompleteGameCircleAchievement(AchievementId p_achievementId)
     {
-        StartCoroutine(CompleteGameCircleAchievementCoroutine2(p_achievementId));
+        StartCoroutine(CompleteGameCircleAchievementCoroutine(p_achievementId));
     }
 
-    IEnumerator CompleteGameCircleAchievementCoroutine2(AchievementId p_achievementId)
+    IEnumerator CompleteGameCircleAchievementCoroutine(AchievementId p_achievementId)
     {
         // Wait until initialized (healthcheck)
         while (!GameCircleManager.Instance.ConnectedToGameCircle)
