@@ -459,7 +459,7 @@ public class FSpriteEngine {
                     // the angle relative to the 2d sprites "up" =0
                     Vector3 parentPos = m_sprites[id].globalPos;
                     a -= parentChildAngle;
-                    Vector3 newOffset = new Vector3(Mathf.Sin(a * (float)(Math.PI / 180.0)), Mathf.Cos(a * (float)(Math.PI / 180.0)), 0);
+                    Vector3 newOffset = new Vector3(Mathf.Sin(a * Mathf.Deg2Rad), Mathf.Cos(a * Mathf.Deg2Rad), 0);
                     newOffset *= m_sprites[childId].inheritedChildScale * m_sprites[childId].distToParent;
 
                     parentPos = parentPos + newOffset;
@@ -1158,7 +1158,7 @@ public class FSpriteEngine {
             if (m_2dMode) {
                 Vector2 relPos = new Vector2(m_sprites[id].localPos.y, m_sprites[id].localPos.x);
                 m_sprites[id].distToParent = relPos.magnitude;
-                m_sprites[id].angleToParent = ToolBox.getAngleFromVector2(relPos) * (180.0f / (float)Math.PI);
+                m_sprites[id].angleToParent = ToolBox.getAngleFromVector2(relPos) * Mathf.Rad2Deg;
             }
         }
         setGeometryUpdateFlag(id);
@@ -1408,10 +1408,10 @@ public class FSpriteEngine {
             // for 2d we just set the Z value;
             float upRot = rot;
             float rightRot = rot + 90.0f;
-            m_sprites[id].relUp = new Vector3(Mathf.Sin(upRot * (float)(Math.PI / 180.0)), Mathf.Cos(upRot * (float)(Math.PI / 180.0)), 0.0f);
+            m_sprites[id].relUp = new Vector3(Mathf.Sin(upRot * Mathf.Deg2Rad), Mathf.Cos(upRot * Mathf.Deg2Rad), 0.0f);
 
             // out right vector doesn't need flipping, we need to apply a -1 multiplier instead
-            m_sprites[id].relRight = -new Vector3(Mathf.Sin(rightRot * (float)(Math.PI / 180.0)), Mathf.Cos(rightRot * (float)(Math.PI / 180.0)), 0.0f);
+            m_sprites[id].relRight = -new Vector3(Mathf.Sin(rightRot * Mathf.Deg2Rad), Mathf.Cos(rightRot * Mathf.Deg2Rad), 0.0f);
 
             debug_updateRotationCalls++;
         }
