@@ -766,9 +766,9 @@ public class FSpriteEngine {
 
         // check available space in child table, append if necessary
         if (m_sprites[id].childAmount >= m_sprites[id].children.Length) {
-            int[] newChildrenTable = m_sprites[id].children;
+            int[] oldChildrenTable = m_sprites[id].children;
             m_sprites[id].children = new int[m_sprites[id].children.Length + initialChildSpace];
-            newChildrenTable.CopyTo(m_sprites[id].children, 0);
+            oldChildrenTable.CopyTo(m_sprites[id].children, 0);
         }
 
         m_sprites[childId].parent = id;
@@ -1282,9 +1282,9 @@ public class FSpriteEngine {
                 } else {
                     int tableSpace = m_sprites[id].tweens.Length;
                     if (m_sprites[id].tweenAmount >= tableSpace) {
-                        FSpriteTween[] newTweenTable = m_sprites[id].tweens;
+                        FSpriteTween[] oldTweenTable = m_sprites[id].tweens;
                         m_sprites[id].tweens = new FSpriteTween[tableSpace + 5];
-                        newTweenTable.CopyTo(m_sprites[id].tweens, 0);
+                        oldTweenTable.CopyTo(m_sprites[id].tweens, 0);
                     }
                 }
                 int currTable = m_sprites[id].tweenAmount;
@@ -1471,9 +1471,9 @@ public class FSpriteEngine {
         // set vertices to represent stored orientation
         if (!m_sprites[id].invisible) {
             // base the calculations on not local scale, but sum of parents(get a sprite's absolute scale in the global space)
-            float oneOverScaleMultiplier = m_sprites[id].inheritedScale * m_sprites[id].scale * 0.5f * m_globalScale;
-            float width = m_sprites[id].width * oneOverScaleMultiplier;
-            float height = m_sprites[id].height * oneOverScaleMultiplier;
+            float halfScaleMultiplier = m_sprites[id].inheritedScale * m_sprites[id].scale * 0.5f * m_globalScale;
+            float width = m_sprites[id].width * halfScaleMultiplier;
+            float height = m_sprites[id].height * halfScaleMultiplier;
 
             // get this sprite's global position
             Vector3 position = m_sprites[id].globalPos;
