@@ -1605,8 +1605,7 @@ public class FEntityEngine
 
 	public MonoBehaviour unityPhysicsAddCollisionHandler ( int entityId, string className )
 	{
-		var scriptComponent = m_entities[entityId].unityPhysicsData.physicsObject.gameObject.AddComponent( Type.GetType( className ) ) as MonoBehaviour;
-		return scriptComponent;
+		return m_entities[entityId].unityPhysicsData.physicsObject.gameObject.AddComponent( Type.GetType( className ) ) as MonoBehaviour;
 	}
 
 	/// Sets entity physics drag.
@@ -1823,19 +1822,19 @@ public class FEntityEngine
    // set flag
 	public static int setFlag(int store, int flag)
 	{
-		return store = store | (1 << (flag & 31));
+		return store | (1 << (flag & 31));
 	}
  
   	// reset flag
   	public static int resetFlag(int store, int flag)
 	{
-		return store = store & (~(1 << (flag & 31)));
+		return store & (~(1 << (flag & 31)));
 	}
  
   	// get flag value
   	public static bool getFlag(int store, int flag)
 	{
-		return (0 == (store & (1 << flag))) ? false : true;
+		return 0 != (store & (1 << flag));
 	}
  	
 	//-------------------------------------       
