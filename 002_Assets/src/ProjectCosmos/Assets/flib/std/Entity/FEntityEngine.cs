@@ -923,31 +923,31 @@ public class FEntityEngine
 
 		// Add a new sprite engine if not found
 		int anchor = -1;
-		int anchorId = m_entities[id].visualData.anchorCount;
-		if ( anchorId >= m_entities[id].visualData.anchorList.Length )
+		int anchorIndex = m_entities[id].visualData.anchorCount;
+		if ( anchorIndex >= m_entities[id].visualData.anchorList.Length )
 		{
 			FEntityAnchorSprite[] old = m_entities[id].visualData.anchorList;
-			m_entities[id].visualData.anchorList = new FEntityAnchorSprite[anchorId + 2];
+			m_entities[id].visualData.anchorList = new FEntityAnchorSprite[anchorIndex + 2];
 			old.CopyTo( m_entities[id].visualData.anchorList, 0 );
 		}
-		bool addNewAnchor = false;
+		bool anchorFound = false;
 		for ( int i = 0; i < m_entities[id].visualData.anchorCount; ++i )
 		{
 			if ( m_entities[id].visualData.anchorList[i].engine == engine )
 			{
 				anchor = m_entities[id].visualData.anchorList[i].anchorId;
-				addNewAnchor = true;
+				anchorFound = true;
 				break;
 			}
 		}
 
-		if ( !addNewAnchor )
+		if ( !anchorFound )
 		{
 			int newAnchor = engine.addSprite( m_entities[id].position, new FFrame( 0, 0, 0, 0 ) );
 			if ( newAnchor >= 0 )
 			{
-				m_entities[id].visualData.anchorList[anchorId].anchorId = anchor = newAnchor;
-				m_entities[id].visualData.anchorList[anchorId].engine = engine;
+				m_entities[id].visualData.anchorList[anchorIndex].anchorId = anchor = newAnchor;
+				m_entities[id].visualData.anchorList[anchorIndex].engine = engine;
 				engine.setSpriteVisibility( newAnchor, false, false );
 				engine.setSpriteBillboarding( newAnchor, false );
 				m_entities[id].visualData.anchorCount++;
@@ -1307,14 +1307,14 @@ public class FEntityEngine
 			m_tweener.removeTween( tweenId );
 
 		// find tween to be removed
-		bool removed = true;
+		bool seek = true;
 		for ( int i = 0; i < m_entities[id].tweenAmount; i++ )
 		{
-			if ( removed )
+			if ( seek )
 			{
 				if ( m_entities[id].tweens[i].tweenId == tweenId )
 				{
-					removed = false;
+					seek = false;
 				}
 			}
 			else
@@ -1323,7 +1323,7 @@ public class FEntityEngine
 			}
 		}
 
-		if ( !removed )
+		if ( !seek )
 		{
 			m_entities[id].tweenAmount--;
 			m_entities[id].tweens[m_entities[id].tweenAmount].tweenId = -1;
