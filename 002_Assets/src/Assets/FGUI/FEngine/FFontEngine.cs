@@ -95,7 +95,7 @@ public class FFontEngine
                 while (binaryFileReader.BaseStream.Position < binaryFileReader.BaseStream.Length)
                 {
                     byte blockType = binaryFileReader.ReadByte();
-                    int blockSize = (int)binaryFileReader.ReadInt32();
+                    int blockSize = binaryFileReader.ReadInt32();
                     if (blockType == 4) // CHARS
                     {
                         int elementBlockSize = 20;
@@ -281,7 +281,7 @@ public class FFontEngine
 
             float engineScale = m_spriteEngine.m_globalScale * size;
 
-            float circumferenceLength = 3.14159265f * radius * 2;
+            float circumferenceLength = Mathf.PI * radius * 2;
             float unitAngle = 360 / circumferenceLength;
 
             float stringAngle = 0;
