@@ -79,13 +79,13 @@ public class FFontEngine
 
         if (!s_fontsProperties.ContainsKey(p_fontProperties))
         {
-            float a = Time.realtimeSinceStartup;
+            float startTime = Time.realtimeSinceStartup;
 
             s_fontsProperties.Add(m_properties, new FProperties());
 
             FProperties p = s_fontsProperties[m_properties];
 
-            Dictionary<uint, FCharacter> m_characters = p.Characters;
+            Dictionary<uint, FCharacter> characters = p.Characters;
 
             if (mandatorySheetOk)
             {
@@ -102,8 +102,8 @@ public class FFontEngine
                         for (int i = 0; i < blockSize; i += elementBlockSize)
                         {
                             uint letterId = binaryFileReader.ReadUInt32();
-                            m_characters.Add(letterId, new FCharacter());
-                            FCharacter character = m_characters[letterId];
+                            characters.Add(letterId, new FCharacter());
+                            FCharacter character = characters[letterId];
                             character.x = (int)binaryFileReader.ReadUInt16() + crop.cropLeft;
                             character.y = (int)binaryFileReader.ReadUInt16() + crop.cropTop;
                             character.width = (int)binaryFileReader.ReadUInt16() - crop.cropRight - crop.cropLeft;
@@ -146,9 +146,9 @@ public class FFontEngine
                     {
                         uint letterId = Convert.ToUInt32(splits[2]);
 
-                        m_characters.Add(letterId, new FCharacter());
+                        characters.Add(letterId, new FCharacter());
 
-                        FCharacter character = m_characters[letterId];
+                        FCharacter character = characters[letterId];
                         character.x = Convert.ToInt32(splits[4]) + crop.cropLeft;
                         character.y = Convert.ToInt32(splits[6]) + crop.cropTop;
                         character.width = Convert.ToInt32(splits[8]) - crop.cropRight - crop.cropLeft;
@@ -168,7 +168,7 @@ public class FFontEngine
                 reader.Close();
             }
 
-            FDebug.Log("Loaded font in " + (Time.realtimeSinceStartup - a) + " seconds");
+            FDebug.Log("Loaded font in " + (Time.realtimeSinceStartup - startTime) + " seconds");
         }
 
         m_spriteEngine = new FSpriteEngine(p_fontMaterial, cam, layer, maxCharacters, s_fontsProperties[m_properties].Width, s_fontsProperties[m_properties].Height, useDynamicMeshResize, true, p_position,p_shader);
@@ -215,8 +215,8 @@ public class FFontEngine
 
     public float getStringWidth(string s, float size)
     {
-        float f = 0f;
-        float g = m_spriteEngine.m_globalScale * size;
+        float width = 0f;
+        float engineScale = m_spriteEngine.m_globalScale * size;
 
         for (int i = 0; i < s.Length; i++)
         {
@@ -228,11 +228,11 @@ public class FFontEngine
             }
             else
             {
-                f += s_fontsProperties[m_properties].Characters[c].xAdvance * g * m_charSpacingScale;
+                width += s_fontsProperties[m_properties].Characters[c].xAdvance * engineScale * m_charSpacingScale;
             }
         }
 
-        return f;
+        return width;
     }
 
     public static bool canStringBeShown(string s)
@@ -569,19 +569,19 @@ public class FFontEngine
         }
 
         Vector3 pos = m_spriteEngine.m_sprites[anchorId].globalPos;
-        int dropShadowSprite = m_spriteEngine.addSprite(pos.x, pos.y, 0, new FFrame(0, 0, 0, 0));
+        int textSprite = m_spriteEngine.addSprite(pos.x, pos.y, 0, new FFrame(0, 0, 0, 0));
         int darkContainerSprite = m_spriteEngine.addSprite(pos.x + displaceDropShadow, pos.y - displaceDropShadow, 0, new FFrame(0, 0, 0, 0));
         
         createString(darkContainerSprite, _string, size, xAlign, yAlign);
         setStringColor(darkContainerSprite, Color.black);
-        createString(dropShadowSprite, _string, size, xAlign, yAlign);
+        createString(textSprite, _string, size, xAlign, yAlign);
         
         m_spriteEngine.setSpriteOrder(darkContainerSprite, 1, true);
-        m_spriteEngine.setSpriteOrder(dropShadowSprite, 200, true);
+        m_spriteEngine.setSpriteOrder(textSprite, 200, true);
         
         // Ordering will now be handled separately for script and drop shadow
         
-        m_spriteEngine.addChildToSprite(anchorId, dropShadowSprite, true, true, true, true);
+        m_spriteEngine.addChildToSprite(anchorId, textSprite, true, true, true, true);
         m_spriteEngine.addChildToSprite(anchorId, darkContainerSprite, true, true, false, true);
     }
 
@@ -597,35 +597,35 @@ public class FFontEngine
 
         int w = 0;
 
-        float height = 0f;
+        float lineWidth = 0f;
 
-        string thisLine = string.Empty;
-        float thisWidth = 0f;
+        string word = string.Empty;
+        float wordWidth = 0f;
 
 
         for (; w < words.Length; w++)
         {
             if (words[w].Equals("\n"))
             {
-                thisLine = words[w];
-                thisWidth = 0f;
-                height = 0f;
+                word = words[w];
+                wordWidth = 0f;
+                lineWidth = 0f;
             }
             else
             {
-                thisLine = words[w] + " ";
-                thisWidth = getStringWidth(thisLine, size);
+                word = words[w] + " ";
+                wordWidth = getStringWidth(word, size);
             }
 
-            if ((height) + thisWidth > columnWidth)
+            if ((lineWidth) + wordWidth > columnWidth)
             {
                 finalString += "\n";
-                height = 0;
+                lineWidth = 0;
             }
 
-            finalString += thisLine;
+            finalString += word;
 
-            height += thisWidth;
+            lineWidth += wordWidth;
         }
 
         return createString(finalString, pos, size, xAlign, yAlign, justify ? columnWidth : -1.0f);
