@@ -2,7 +2,7 @@ using System;
 
 // Where each SpriteFrame lies on its sprite sheet: pixels from the sheet's top left corner, as FSpriteEngine reads them
 // (it divides by the sheet size that the engine's creator passes). Each rectangle lies inside the sheet of every engine
-// that draws it; the frames of widgets whose owner is not in the code yet lie inside 1024x1024, the smallest UI sheet.
+// that draws it; the frames of widgets that nothing in the game creates lie inside 1024x1024, the smallest UI sheet.
 public static class FrameData
 {
 	public static FFrame get(SpriteFrame frame)
