@@ -328,9 +328,7 @@ public class StateMachine
 
 	public bool isWaitingForStateChange()
 	{
-		GameScene gs = Main.m_gameScene;
-		
-		GameState gameState = gs.state_game as GameState;
+		GameState gameState = Main.m_gameScene.state_game as GameState;
 		
 		// isPaused checks if there is a state running in pop mode.
 		// for example one of the screens, or the "wasted" state
