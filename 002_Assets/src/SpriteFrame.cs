@@ -1,6 +1,6 @@
 // The names of the sprite frames: rectangles of the sprite sheets, looked up with FrameData.get.
 // Every value is explicit, because the code computes some of them:
-//   StarMapSystem draws solar system id (0..11) with (SpriteFrame)(104 + id), and the locked teaser with SOLAR_SYSTEM_ICON_13;
+//   StarMapSystem draws solar system id (0..11) with SOLAR_SYSTEM_ICON_0 + id, and the locked teaser with SOLAR_SYSTEM_ICON_13;
 //   MenuUpgradeGadget.getButtonNextItemFrame draws the next bat with SHOP_BAT_1 + level and the next jetpack
 //   with SHOP_JETPACK_1 + level, level 0..8, i.e. SHOP_BAT_1..9 and SHOP_JETPACK_1..9 (item n is SHOP_BAT_n, 0-based).
 // Names built from strings: MISSON_BUTTON_NUMBER_<1..15> (MenuSelectMission, 15 buttons at most),

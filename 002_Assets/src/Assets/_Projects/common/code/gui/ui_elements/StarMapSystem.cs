@@ -69,9 +69,9 @@ public class StarMapSystem : UiEntityBase {
 				planetSpriteId = m_iconSpriteEngine.addSprite(new Vector2(80,0) + offset,FrameData.get(SpriteFrame.SOLAR_SYSTEM_ICON_13));
 			}
 			else if (id == 10) {
-				planetSpriteId = m_iconSpriteEngine.addSprite(new Vector2(80,0) + offset, FrameData.get((SpriteFrame)(104+id)));
+				planetSpriteId = m_iconSpriteEngine.addSprite(new Vector2(80,0) + offset, FrameData.get(SpriteFrame.SOLAR_SYSTEM_ICON_0 + id));
 			} else {
-				planetSpriteId = m_iconSpriteEngine.addSprite(new Vector2(80,0) + offset, FrameData.get((SpriteFrame)(104+id)));
+				planetSpriteId = m_iconSpriteEngine.addSprite(new Vector2(80,0) + offset, FrameData.get(SpriteFrame.SOLAR_SYSTEM_ICON_0 + id));
 			}
 			m_iconSpriteEngine.setSpriteOrder(planetSpriteId, -100);
 			m_iconSpriteEngine.addChildToSprite(m_bgSpriteId, planetSpriteId);
