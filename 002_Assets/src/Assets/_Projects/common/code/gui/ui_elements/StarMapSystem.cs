@@ -145,11 +145,11 @@ public class StarMapSystem : UiEntityBase {
 	    return new Color32(r,g,b, 255);
 	}
 	
-	public void setHighlightedWorld(bool scale) {
+	public void setHighlightedWorld(bool highlighted) {
 		if (!ControllerMapping.isControllerConnected()) {
 			return;
 		}
-		if (scale) {
+		if (highlighted) {
 			canScroll = true;
 			if (nameTextId >= 0) {
 				m_planetNameFontEngine.setStringColor(nameTextId, HexToColor("CC00FF"));
