@@ -11,7 +11,7 @@ public class SplashState : State
 	bool stateChanged;
 
     Texture tempTex;
-	Texture tempTex2;
+	Texture logoTex;
 	
 	int vallaraSpriteId;
 	int privotroSpriteId;
@@ -38,9 +38,9 @@ public class SplashState : State
 		
 		//Brand logo
 		Material vallaraMaterial = ResourcesDataBank.Instance.UbioftSheetMaterial;
-       	tempTex2 = vallaraMaterial.mainTexture;
-        m_vallaraSpriteEngine = new FSpriteEngine(vallaraMaterial, Main.m_uiCam, 8, 10, tempTex2.width,
-                                                  tempTex2.height, true, true, null);
+       	logoTex = vallaraMaterial.mainTexture;
+        m_vallaraSpriteEngine = new FSpriteEngine(vallaraMaterial, Main.m_uiCam, 8, 10, logoTex.width,
+                                                  logoTex.height, true, true, null);
 		initMSDK();
 		initCrossPromotion();
 
@@ -81,7 +81,7 @@ public class SplashState : State
 			if (stateChanged)
 			{
 				
-				vallaraSpriteId = m_vallaraSpriteEngine.addSprite(Vector2.zero, new FFrame(0, 0, tempTex2.width, tempTex2.height));
+				vallaraSpriteId = m_vallaraSpriteEngine.addSprite(Vector2.zero, new FFrame(0, 0, logoTex.width, logoTex.height));
 				
 				if (vallaraSpriteId >= 0) 
 				{
