@@ -3,7 +3,7 @@
 // - each MD_HIT_X is followed by its plural, its burning form and its plural burning form
 //   (Missions.getHitMissionStringId adds 1 for a count other than 1 and 2 for burning);
 // - each MD_COLLECT_X is followed by its plural (Missions.getCollectMissionStringId adds 1);
-// - SOLAR_SYSTEM_1 .. SOLAR_SYSTEM_12 are 109 .. 120 (SolarSystems casts (StringID)(109 + i)):
+// - SOLAR_SYSTEM_1 .. SOLAR_SYSTEM_12 are 109 .. 120 (SolarSystems adds the system's index to SOLAR_SYSTEM_1):
 //   SOLAR_SYSTEM_1 is 109 explicitly, with fewer keys before it, so no value repeats.
 // Keys built at run time: PLANET_<name of a level file's planet, upper case>,
 // IGS_ITEM_<ConsumableItemId>_DESCRIPTION, the missions' DescriptionKey (MD_CUSTOM_*)

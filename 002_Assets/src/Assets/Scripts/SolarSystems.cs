@@ -12,7 +12,7 @@ public static class SolarSystems
 
 	public const int SYSTEM_COUNT = 12;
 
-	public static SolarSystem[] systems = new SolarSystem[12];
+	public static SolarSystem[] systems = new SolarSystem[SYSTEM_COUNT];
 
 	public static void loadSolarSystemDataFromXml()
 	{
@@ -20,99 +20,96 @@ public static class SolarSystems
 		{
 			"_"
 		};
-		for (int i = 0; i < 12; i++)
+		for (int i = 0; i < SYSTEM_COUNT; i++)
 		{
-			systems[i].name = Strings.get((StringID)(109 + i));
+			systems[i].name = Strings.get(StringID.SOLAR_SYSTEM_1 + i);
 			systems[i].neededStarCount = GameDataBank.Instance.MissionsConfiguration.SolarSystems[i].NeededStarsAmountToUnlock;
 			systems[i].missionCount = GameDataBank.Instance.MissionsConfiguration.SolarSystems[i].Missions.Count;
-			string text = null;
 			string path = "SolarSystems/System" + (i + 1);
 			TextAsset textAsset = (TextAsset)Resources.Load(path);
-			text = textAsset.text;
+			string text = textAsset.text;
 			if (text == null)
 			{
 				continue;
 			}
 			XmlReader xmlReader = new XmlTextReader(new StringReader(text));
-			int num = -1;
-			int num2 = -1;
-			systems[i].planet = new SolarSystemPlanet[20];
-			systems[i].locators = new SLocator[100];
+			int lastPlanetIndex = -1;
+			int planetIndex = -1;
+			systems[i].planet = new SolarSystemPlanet[MAX_PLANETS_PER_SYSTEM];
+			systems[i].locators = new SLocator[MAX_LOCATOR_COUNT];
 			systems[i].locatorCount = 0;
-			bool flag = false;
-			bool flag2 = false;
-			bool flag3 = false;
+			bool isAtmo = false;
+			bool isPlanet = false;
+			bool isLocator = false;
 			while (xmlReader.Read())
 			{
 				if (xmlReader.Name.Equals("object"))
 				{
-					string attribute = xmlReader.GetAttribute("name");
-					if (attribute != null)
+					string objectName = xmlReader.GetAttribute("name");
+					if (objectName != null)
 					{
-						flag = attribute.EndsWith("_atmo");
-						flag2 = attribute.EndsWith("_planet");
-						flag3 = attribute.EndsWith("_locator");
-						string[] array = attribute.Split(separator, StringSplitOptions.None);
-						if (flag || flag2)
+						isAtmo = objectName.EndsWith("_atmo");
+						isPlanet = objectName.EndsWith("_planet");
+						isLocator = objectName.EndsWith("_locator");
+						string[] nameParts = objectName.Split(separator, StringSplitOptions.None);
+						if (isAtmo || isPlanet)
 						{
-							int planetIndexInSystem = getPlanetIndexInSystem(i, array[0]);
+							int planetIndexInSystem = getPlanetIndexInSystem(i, nameParts[0]);
 							if (planetIndexInSystem < 0)
 							{
-								num++;
-								num2 = num;
-								systems[i].planet[num2].name = array[0];
-								if (EnumUtils.IsDefined<StringID>("PLANET_" + array[0].ToUpper()))
+								lastPlanetIndex++;
+								planetIndex = lastPlanetIndex;
+								systems[i].planet[planetIndex].name = nameParts[0];
+								if (EnumUtils.IsDefined<StringID>("PLANET_" + nameParts[0].ToUpper()))
 								{
-									systems[i].planet[num2].displayName = Strings.get(EnumUtils.Str2Enum<StringID>("PLANET_" + array[0].ToUpper()));
+									systems[i].planet[planetIndex].displayName = Strings.get(EnumUtils.Str2Enum<StringID>("PLANET_" + nameParts[0].ToUpper()));
 								}
 								else
 								{
-									systems[i].planet[num2].displayName = array[0];
-									FDebug.LogError("Error: \"PLANET_" + array[0].ToUpper() + "\" is not a valid localization key");
+									systems[i].planet[planetIndex].displayName = nameParts[0];
+									FDebug.LogError("Error: \"PLANET_" + nameParts[0].ToUpper() + "\" is not a valid localization key");
 								}
 							}
 							else
 							{
-								num2 = planetIndexInSystem;
+								planetIndex = planetIndexInSystem;
 							}
 						}
-						if (flag)
+						if (isAtmo)
 						{
-							float gReach = float.Parse(xmlReader.GetAttribute("width"), CultureInfo.InvariantCulture);
-							systems[i].planet[num2].gReach = gReach;
+							systems[i].planet[planetIndex].gReach = float.Parse(xmlReader.GetAttribute("width"), CultureInfo.InvariantCulture);
 						}
-						else if (flag2)
+						else if (isPlanet)
 						{
 							float x = float.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture);
-							float num3 = float.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture);
-							float num4 = float.Parse(xmlReader.GetAttribute("width"), CultureInfo.InvariantCulture);
-							systems[i].planet[num2].size = num4;
-							Vector2 pos = (new Vector2(x, 0f - num3) + new Vector2(num4, 0f - num4) * 0.5f) * 2f;
-							systems[i].planet[num2].pos = pos;
-							systems[i].planet[num2].coins = 6;
-							systems[i].planet[num2].gravity = 3.5f;
-							systems[i].planet[num2].gasTanksMinMaxDist = new Vector2(20f, 100f);
+							float y = float.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture);
+							float width = float.Parse(xmlReader.GetAttribute("width"), CultureInfo.InvariantCulture);
+							systems[i].planet[planetIndex].size = width;
+							systems[i].planet[planetIndex].pos = (new Vector2(x, -y) + new Vector2(width, -width) * 0.5f) * 2f;
+							systems[i].planet[planetIndex].coins = 6;
+							systems[i].planet[planetIndex].gravity = 3.5f;
+							systems[i].planet[planetIndex].gasTanksMinMaxDist = new Vector2(20f, 100f);
 						}
-						else if (flag3)
+						else if (isLocator)
 						{
 							systems[i].locatorCount++;
-							float result = 0f;
-							float result2 = 0f;
-							float result3 = 0f;
-							float result4 = 0f;
-							float.TryParse(xmlReader.GetAttribute("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
-							float.TryParse(xmlReader.GetAttribute("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out result2);
-							float.TryParse(xmlReader.GetAttribute("width"), NumberStyles.Float, CultureInfo.InvariantCulture, out result3);
-							float.TryParse(xmlReader.GetAttribute("height"), NumberStyles.Float, CultureInfo.InvariantCulture, out result4);
-							systems[i].locators[systems[i].locatorCount - 1].name = array[0];
-							systems[i].locators[systems[i].locatorCount - 1].size = new Vector2(result3, result4);
-							if (result3 == 0f && result4 == 0f)
+							float x = 0f;
+							float y = 0f;
+							float width = 0f;
+							float height = 0f;
+							float.TryParse(xmlReader.GetAttribute("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+							float.TryParse(xmlReader.GetAttribute("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+							float.TryParse(xmlReader.GetAttribute("width"), NumberStyles.Float, CultureInfo.InvariantCulture, out width);
+							float.TryParse(xmlReader.GetAttribute("height"), NumberStyles.Float, CultureInfo.InvariantCulture, out height);
+							systems[i].locators[systems[i].locatorCount - 1].name = nameParts[0];
+							systems[i].locators[systems[i].locatorCount - 1].size = new Vector2(width, height);
+							if (width == 0f && height == 0f)
 							{
-								systems[i].locators[systems[i].locatorCount - 1].pos = new Vector2(result, 0f - result2) * 2f;
+								systems[i].locators[systems[i].locatorCount - 1].pos = new Vector2(x, -y) * 2f;
 							}
 							else
 							{
-								systems[i].locators[systems[i].locatorCount - 1].pos = (new Vector2(result, 0f - result2) + new Vector2(result3, 0f - result4) * 0.5f) * 2f;
+								systems[i].locators[systems[i].locatorCount - 1].pos = (new Vector2(x, -y) + new Vector2(width, -height) * 0.5f) * 2f;
 							}
 							systems[i].locators[systems[i].locatorCount - 1].polylinePoints = null;
 							systems[i].locators[systems[i].locatorCount - 1].angle = -9999f;
@@ -126,97 +123,86 @@ public static class SolarSystems
 				}
 				if (xmlReader.Name.Equals("property"))
 				{
-					if (flag2)
+					if (isPlanet)
 					{
-						string attribute2 = xmlReader.GetAttribute("name");
-						if (attribute2 != null)
+						string propertyName = xmlReader.GetAttribute("name");
+						if (propertyName != null)
 						{
-							if (attribute2.Equals("Gravity"))
+							if (propertyName.Equals("Gravity"))
 							{
-								float gravity = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
-								systems[i].planet[num2].gravity = gravity;
+								systems[i].planet[planetIndex].gravity = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 							}
-							else if (attribute2.Equals("Type"))
+							else if (propertyName.Equals("Type"))
 							{
-								string type = xmlReader.GetAttribute("value");
-								systems[i].planet[num2].type = type;
+								systems[i].planet[planetIndex].type = xmlReader.GetAttribute("value");
 							}
-							else if (attribute2.Equals("StartPlanet", System.StringComparison.OrdinalIgnoreCase))
+							else if (propertyName.Equals("StartPlanet", System.StringComparison.OrdinalIgnoreCase))
 							{
-								systems[i].startPlanet = num2;
+								systems[i].startPlanet = planetIndex;
 							}
-							else if (attribute2.Equals("GasTanks"))
+							else if (propertyName.Equals("GasTanks"))
 							{
-								int gasTanks = int.Parse(xmlReader.GetAttribute("value"));
-								systems[i].planet[num2].gasTanks = gasTanks;
+								systems[i].planet[planetIndex].gasTanks = int.Parse(xmlReader.GetAttribute("value"));
 							}
-							else if (attribute2.Equals("GasTanksMinDist"))
+							else if (propertyName.Equals("GasTanksMinDist"))
 							{
-								int x2 = int.Parse(xmlReader.GetAttribute("value"));
-								systems[i].planet[num2].gasTanksMinMaxDist.x = x2;
+								systems[i].planet[planetIndex].gasTanksMinMaxDist.x = int.Parse(xmlReader.GetAttribute("value"));
 							}
-							else if (attribute2.Equals("GasTanksMaxDist"))
+							else if (propertyName.Equals("GasTanksMaxDist"))
 							{
-								int y = int.Parse(xmlReader.GetAttribute("value"));
-								systems[i].planet[num2].gasTanksMinMaxDist.y = y;
+								systems[i].planet[planetIndex].gasTanksMinMaxDist.y = int.Parse(xmlReader.GetAttribute("value"));
 							}
-							else if (attribute2.Equals("Ducks"))
+							else if (propertyName.Equals("Ducks"))
 							{
-								int ducks = int.Parse(xmlReader.GetAttribute("value"));
-								systems[i].planet[num2].ducks = ducks;
+								systems[i].planet[planetIndex].ducks = int.Parse(xmlReader.GetAttribute("value"));
 							}
-							else if (attribute2.Equals("Coins"))
+							else if (propertyName.Equals("Coins"))
 							{
-								int coins = int.Parse(xmlReader.GetAttribute("value"));
-								systems[i].planet[num2].coins = coins;
+								systems[i].planet[planetIndex].coins = int.Parse(xmlReader.GetAttribute("value"));
 							}
-							else if (attribute2.Equals("NameString"))
+							else if (propertyName.Equals("NameString"))
 							{
-								string text2 = Strings.get(xmlReader.GetAttribute("value"));
-								if (text2 != null)
+								string localizedName = Strings.get(xmlReader.GetAttribute("value"));
+								if (localizedName != null)
 								{
-									systems[i].planet[num2].displayName = text2;
+									systems[i].planet[planetIndex].displayName = localizedName;
 								}
 							}
 						}
 					}
-					else if (flag3)
+					else if (isLocator)
 					{
-						string attribute3 = xmlReader.GetAttribute("name");
-						if (attribute3 != null)
+						string propertyName = xmlReader.GetAttribute("name");
+						if (propertyName != null)
 						{
-							if (attribute3.Equals("Amount"))
+							if (propertyName.Equals("Amount"))
 							{
-								int count = int.Parse(xmlReader.GetAttribute("value"));
-								systems[i].locators[systems[i].locatorCount - 1].count = count;
+								systems[i].locators[systems[i].locatorCount - 1].count = int.Parse(xmlReader.GetAttribute("value"));
 							}
-							else if (attribute3.Equals("Angle"))
+							else if (propertyName.Equals("Angle"))
 							{
-								float angle = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
-								systems[i].locators[systems[i].locatorCount - 1].angle = angle;
+								systems[i].locators[systems[i].locatorCount - 1].angle = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 							}
-							else if (attribute3.Equals("Power"))
+							else if (propertyName.Equals("Power"))
 							{
-								float power = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
-								systems[i].locators[systems[i].locatorCount - 1].power = power;
+								systems[i].locators[systems[i].locatorCount - 1].power = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 							}
-							else if (attribute3.Equals("Random"))
+							else if (propertyName.Equals("Random"))
 							{
-								float random = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
-								systems[i].locators[systems[i].locatorCount - 1].random = random;
+								systems[i].locators[systems[i].locatorCount - 1].random = float.Parse(xmlReader.GetAttribute("value"), CultureInfo.InvariantCulture);
 							}
-							else if (attribute3.Equals("Type"))
+							else if (propertyName.Equals("Type"))
 							{
 								systems[i].locators[systems[i].locatorCount - 1].type = xmlReader.GetAttribute("value");
 							}
-							else if (attribute3.Equals("MissionName"))
+							else if (propertyName.Equals("MissionName"))
 							{
 								systems[i].locators[systems[i].locatorCount - 1].missionName = xmlReader.GetAttribute("value");
 							}
-							else if (attribute3.Equals("Missions"))
+							else if (propertyName.Equals("Missions"))
 							{
-								string[] array2 = xmlReader.GetAttribute("value").Split(';');
-								foreach (string value in array2)
+								string[] missionIds = xmlReader.GetAttribute("value").Split(';');
+								foreach (string value in missionIds)
 								{
 									systems[i].locators[systems[i].locatorCount - 1].m_missionIds.Add(System.Convert.ToInt32(value));
 								}
@@ -228,53 +214,52 @@ public static class SolarSystems
 				{
 					continue;
 				}
-				string attribute4 = xmlReader.GetAttribute("points");
-				string[] array3 = attribute4.Split(" ".ToCharArray());
-				systems[i].locators[systems[i].locatorCount - 1].polylinePoints = new Vector2[array3.Length];
-				for (int k = 0; k < array3.Length; k++)
+				string[] points = xmlReader.GetAttribute("points").Split(" ".ToCharArray());
+				systems[i].locators[systems[i].locatorCount - 1].polylinePoints = new Vector2[points.Length];
+				for (int k = 0; k < points.Length; k++)
 				{
-					string[] array4 = array3[k].Split(",".ToCharArray());
-					systems[i].locators[systems[i].locatorCount - 1].polylinePoints[k] = new Vector2(float.Parse(array4[0], CultureInfo.InvariantCulture), 0f - float.Parse(array4[1], CultureInfo.InvariantCulture)) * 2f;
+					string[] coords = points[k].Split(",".ToCharArray());
+					systems[i].locators[systems[i].locatorCount - 1].polylinePoints[k] = new Vector2(float.Parse(coords[0], CultureInfo.InvariantCulture), -float.Parse(coords[1], CultureInfo.InvariantCulture)) * 2f;
 				}
 			}
-			systems[i].planetCount = num + 1;
-			Vector2 vector = new Vector2(9999999f, -9999999f);
-			Vector2 vector2 = new Vector2(9999999f, -9999999f);
+			systems[i].planetCount = lastPlanetIndex + 1;
+			Vector2 xRange = new Vector2(9999999f, -9999999f);
+			Vector2 yRange = new Vector2(9999999f, -9999999f);
 			for (int l = 0; l < systems[i].planetCount; l++)
 			{
 				SolarSystemPlanet solarSystemPlanet = systems[i].planet[l];
-				Vector2 vector3 = new Vector2(solarSystemPlanet.pos.x - solarSystemPlanet.gReach, solarSystemPlanet.pos.x + solarSystemPlanet.gReach);
-				Vector2 vector4 = new Vector2(solarSystemPlanet.pos.y - solarSystemPlanet.gReach, solarSystemPlanet.pos.y + solarSystemPlanet.gReach);
-				vector.x = Mathf.Min(vector3.x, vector.x);
-				vector.y = Mathf.Max(vector3.y, vector.y);
-				vector2.x = Mathf.Min(vector4.x, vector2.x);
-				vector2.y = Mathf.Max(vector4.y, vector2.y);
+				Vector2 planetXRange = new Vector2(solarSystemPlanet.pos.x - solarSystemPlanet.gReach, solarSystemPlanet.pos.x + solarSystemPlanet.gReach);
+				Vector2 planetYRange = new Vector2(solarSystemPlanet.pos.y - solarSystemPlanet.gReach, solarSystemPlanet.pos.y + solarSystemPlanet.gReach);
+				xRange.x = Mathf.Min(planetXRange.x, xRange.x);
+				xRange.y = Mathf.Max(planetXRange.y, xRange.y);
+				yRange.x = Mathf.Min(planetYRange.x, yRange.x);
+				yRange.y = Mathf.Max(planetYRange.y, yRange.y);
 			}
 			for (int m = 0; m < systems[i].locatorCount; m++)
 			{
 				if (!systems[i].locators[m].name.Equals("TutorialStar"))
 				{
-					Vector2 pos2 = systems[i].locators[m].pos;
-					vector.x = Mathf.Min(pos2.x, vector.x);
-					vector.y = Mathf.Max(pos2.x, vector.y);
-					vector2.x = Mathf.Min(pos2.y, vector2.x);
-					vector2.y = Mathf.Max(pos2.y, vector2.y);
+					Vector2 locatorPos = systems[i].locators[m].pos;
+					xRange.x = Mathf.Min(locatorPos.x, xRange.x);
+					xRange.y = Mathf.Max(locatorPos.x, xRange.y);
+					yRange.x = Mathf.Min(locatorPos.y, yRange.x);
+					yRange.y = Mathf.Max(locatorPos.y, yRange.y);
 				}
 			}
-			systems[i].size = new Vector2(vector.y - vector.x, vector2.y - vector2.x);
-			Vector2 vector5 = new Vector2(vector.x, vector2.x) + new Vector2(systems[i].size.x * 0.5f, systems[i].size.y * 0.5f);
+			systems[i].size = new Vector2(xRange.y - xRange.x, yRange.y - yRange.x);
+			Vector2 center = new Vector2(xRange.x, yRange.x) + new Vector2(systems[i].size.x * 0.5f, systems[i].size.y * 0.5f);
 			for (int n = 0; n < systems[i].planetCount; n++)
 			{
-				systems[i].planet[n].pos -= vector5;
+				systems[i].planet[n].pos -= center;
 			}
-			for (int num5 = 0; num5 < systems[i].locatorCount; num5++)
+			for (int j = 0; j < systems[i].locatorCount; j++)
 			{
-				systems[i].locators[num5].pos -= vector5;
-				if (systems[i].locators[num5].polylinePoints != null)
+				systems[i].locators[j].pos -= center;
+				if (systems[i].locators[j].polylinePoints != null)
 				{
-					for (int num6 = 0; num6 < systems[i].locators[num5].polylinePoints.Length; num6++)
+					for (int k = 0; k < systems[i].locators[j].polylinePoints.Length; k++)
 					{
-						systems[i].locators[num5].polylinePoints[num6] += systems[i].locators[num5].pos;
+						systems[i].locators[j].polylinePoints[k] += systems[i].locators[j].pos;
 					}
 				}
 			}
@@ -284,7 +269,7 @@ public static class SolarSystems
 
 	private static int getPlanetIndexInSystem(int systemId, string planetName)
 	{
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < MAX_PLANETS_PER_SYSTEM; i++)
 		{
 			if (systems[systemId].planet[i].name != null && systems[systemId].planet[i].name.Equals(planetName))
 			{
@@ -297,6 +282,6 @@ public static class SolarSystems
 	public static void loadSolarSystemData()
 	{
 		loadSolarSystemDataFromXml();
-		FDebug.Log(12 + " Solar systems loaded.");
+		FDebug.Log(SYSTEM_COUNT + " Solar systems loaded.");
 	}
 }
