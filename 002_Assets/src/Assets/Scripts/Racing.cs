@@ -36,22 +36,21 @@ public static class Racing
 		m_scene = Main.m_gameScene;
 		currentBestTime = Options.getBestRaceTimeForLevel(Main.selectedSolarSystem);
 		SolarSystem solarSystem = SolarSystems.systems[Main.selectedSolarSystem];
-		bool flag = true;
-		int num = 1;
-		while (flag)
+		bool searching = true;
+		int raceNode = 1;
+		while (searching)
 		{
-			int num2 = findLocatorWithName("Race" + num);
-			if (num2 >= 0)
+			int locatorIndex = findLocatorWithName("Race" + raceNode);
+			if (locatorIndex >= 0)
 			{
-				Vector2 vector = solarSystem.locators[num2].pos;
-				nodes[nodeCount] = vector;
+				nodes[nodeCount] = solarSystem.locators[locatorIndex].pos;
 				nodeCount++;
 			}
 			else
 			{
-				flag = false;
+				searching = false;
 			}
-			num++;
+			raceNode++;
 		}
 		if (nodeCount > 1)
 		{
