@@ -508,8 +508,7 @@ public class FlyingRabbid : IEntityLogic
         {
             if (this.m_frozen)
             {
-                float t = 1f;
-                m_gravityModifier = 1f + (t * Config.maxGravityModifier);
+                m_gravityModifier = 1f + Config.maxGravityModifier;
             }
             else
             {
@@ -537,8 +536,7 @@ public class FlyingRabbid : IEntityLogic
                 {
                     Main.m_soundEngine.playSound(AudioStorage.get(HSound.FLAMES_PHASE_2), 1f, true, "FlameLoop");
                 }
-                float t = 1f;
-                m_boostModifier = 1f + (t * Config.maxBoostModifier);
+                m_boostModifier = 1f + Config.maxBoostModifier;
                 Main.m_gameScene.m_maxBurnTicks++;
                 if (Missions.missions[Main.selectedMission].type == MissionType.BURN_SECS)
                 {
