@@ -55,7 +55,7 @@ public class RaceCheckpoint : IEntityLogic {
 				m_entityEngine.addEntityTween(m_entityId, TweenProperty.scale, TweenStyle.ease_in_out_back, new Vector2(1.0f, 0), new Vector2(0, 0), 0.25f, 0.0f);
 				m_entityEngine.playMeshAnimation(m_entityId, "collect");
 				destroyTimer = 40;
-				Main.m_soundEngine.playSound(AudioStorage.get((HSound)(42 + Random.Range(0, 4))));
+				Main.m_soundEngine.playSound(AudioStorage.get(HSound.CAT_FLY01 + Random.Range(0, 4)));
 				Missions.RemoveObjectIndicator(m_entityId);
 			}
 		} else {

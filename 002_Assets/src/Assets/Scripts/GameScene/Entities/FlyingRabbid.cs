@@ -638,7 +638,7 @@ public class FlyingRabbid : IEntityLogic
             {
                 if (!m_isOnGround && !Main.m_gameScene.m_throwOver)
                 {
-                    Main.m_soundEngine.playSound(AudioStorage.get((HSound)(42 + UnityEngine.Random.Range(0, 4))), UnityEngine.Random.Range(0.3f, 0.5f));
+                    Main.m_soundEngine.playSound(AudioStorage.get(HSound.CAT_FLY01 + UnityEngine.Random.Range(0, 4)), UnityEngine.Random.Range(0.3f, 0.5f));
                 }
                 m_flySoundTimer = 240 + UnityEngine.Random.Range(0, 800);
             }
