@@ -577,13 +577,13 @@ public static class Missions
 				int solarSytemId = loadedMissionPack - 1;
                 AchievementManager.Instance.TrackField(EnumUtils.Str2Enum<AchievementManager.TrackingField>("CollectedStarsInSolarSystem" + loadedMissionPack.ToString()), GetWonStars(solarSytemId), false);
                 AchievementManager.TrackingField trackingField = EnumUtils.Str2Enum<AchievementManager.TrackingField>("FinishedLevelCountInSolarSystem" + loadedMissionPack.ToString());
-                int missionCount = mId + 1;
+                int finishedLevelCount = mId + 1;
 
 				// Only track the count when it is higher than the currently tracked value
                 if (!AchievementManager.Instance.CounterTrackings.ContainsKey(trackingField)
-                    || missionCount > AchievementManager.Instance.CounterTrackings[trackingField][false].Counter)
+                    || finishedLevelCount > AchievementManager.Instance.CounterTrackings[trackingField][false].Counter)
                 {
-                    AchievementManager.Instance.TrackField(trackingField, missionCount, false);
+                    AchievementManager.Instance.TrackField(trackingField, finishedLevelCount, false);
                 }
             }
             catch (System.Exception e)
