@@ -47,7 +47,7 @@ public class PTriangle : IEntityLogic
 				c.gameObject.active = false;
 				MeshFilter cmf = (MeshFilter)c.gameObject.GetComponent(typeof(MeshFilter));
 				Mesh mc = cmf.mesh;
-				MeshCollider mcc = (MeshCollider)m_collisionGO.gameObject.AddComponent<MeshCollider>();
+				MeshCollider mcc = m_collisionGO.gameObject.AddComponent<MeshCollider>();
 				mcc.sharedMesh = mc;
 				
 				m_collisionGO.transform.localScale *= SIZE_M;
@@ -68,7 +68,7 @@ public class PTriangle : IEntityLogic
 			
 			setSides(false, false, false);
 			
-			m_handler = (PTriangleCollisionHandler)m_collisionGO.AddComponent<PTriangleCollisionHandler>();
+			m_handler = m_collisionGO.AddComponent<PTriangleCollisionHandler>();
 			m_handler.m_object = this;
 			
 			m_collisionGO.transform.parent = triangle.transform;
