@@ -44,20 +44,20 @@ public class Mine : IEntityLogic
         {
             m_transform.RotateAroundLocal(new Vector3(1, 1, 0), 0.03f);
 
-            float ft = m_entityEngine.getDistanceBetweenEntities(m_entityId, m_scene.m_flyingRabbid.m_bodyEntId);
+            float distance = m_entityEngine.getDistanceBetweenEntities(m_entityId, m_scene.m_flyingRabbid.m_bodyEntId);
 
-            if (ft < 100)
+            if (distance < 100)
             {
                 m_removeTimer = 30;
                 m_entityEngine.addEntityTween(m_entityId, TweenProperty.scale, TweenStyle.ease_in_back, new Vector2(1, 0), new Vector2(0, 0), 0.1f, 0);
 
-                Vector3 mineForce = m_entityEngine.getEntityPosition(m_entityId);
+                Vector3 minePos = m_entityEngine.getEntityPosition(m_entityId);
 
-                Vector3 dirBetween = mineForce - m_entityEngine.getEntityPosition(m_scene.m_flyingRabbid.m_bodyEntId);
+                Vector3 dirBetween = minePos - m_entityEngine.getEntityPosition(m_scene.m_flyingRabbid.m_bodyEntId);
 
                 m_scene.m_flyingRabbid.addImpulse(-dirBetween * 12.0f);
                 m_scene.m_flyingRabbid.m_rigidbody.angularVelocity *= 3;
-                m_explosion = GameScene.createSingleShotParticleEffect(mineForce, m_scene.fxMineExplosionPrefab);
+                m_explosion = GameScene.createSingleShotParticleEffect(minePos, m_scene.fxMineExplosionPrefab);
                 Main.m_soundEngine.playSound(AudioStorage.get(HSound.EXPLOSION), 0.8f, false);
 
                 m_scene.m_flyingRabbid.scream();
