@@ -15,7 +15,7 @@ public class Ufo : IEntityLogic
 
     private Transform m_transform;
 
-    private float tempAngle;
+    private float hoverAngle;
 
     private float tiltTarget;
     private float currentTilt;
@@ -61,17 +61,17 @@ public class Ufo : IEntityLogic
         float boostDistance = 35000f;
         float ufoDistance = 100000f;
 
-        Vector2 rabbidToUfo = (m_entityEngine.getEntityPosition(m_scene.m_flyingRabbid.m_bodyEntId) - m_entityEngine.getEntityPosition(m_entityId));
-        float distanceFrom = rabbidToUfo.sqrMagnitude;
+        Vector2 ufoToRabbid = (m_entityEngine.getEntityPosition(m_scene.m_flyingRabbid.m_bodyEntId) - m_entityEngine.getEntityPosition(m_entityId));
+        float distanceFrom = ufoToRabbid.sqrMagnitude;
 
-        tempAngle = ToolBox.getCappedAngle(tempAngle + 3);
+        hoverAngle = ToolBox.getCappedAngle(hoverAngle + 3);
 
-        Vector2 temp = new Vector2(0, Mathf.Cos(tempAngle * Mathf.Deg2Rad));
-        m_entityEngine.setEntityPosition(m_entityId, (Vector3)(m_pos + temp * 15) + new Vector3(0, 0, 300));
+        Vector2 hoverOffset = new Vector2(0, Mathf.Cos(hoverAngle * Mathf.Deg2Rad));
+        m_entityEngine.setEntityPosition(m_entityId, (Vector3)(m_pos + hoverOffset * 15) + new Vector3(0, 0, 300));
 
         m_transform.localRotation = Quaternion.identity;
         m_transform.RotateAroundLocal(new Vector3(0, 1, 0), -rotPos * Mathf.Deg2Rad);
-        m_transform.RotateAroundLocal(new Vector3(0, 0, 1), (currentTilt - Mathf.Sin(tempAngle * Mathf.Deg2Rad) * 4) * Mathf.Deg2Rad);
+        m_transform.RotateAroundLocal(new Vector3(0, 0, 1), (currentTilt - Mathf.Sin(hoverAngle * Mathf.Deg2Rad) * 4) * Mathf.Deg2Rad);
 
         rotPos = ToolBox.getCappedAngle(rotPos + rotSpeed);
         rotSpeed *= 0.95f;
@@ -130,8 +130,8 @@ public class Ufo : IEntityLogic
             }
             else if (distanceFrom < ufoDistance)
 			{
-                Vector3 toCannonForce = (Vector3)(-rabbidToUfo.normalized * 5.0f);
-                m_entityEngine.unityPhysicsAddForce(m_scene.m_flyingRabbid.m_bodyEntId, toCannonForce, Vector3.zero, ForceMode.VelocityChange);
+                Vector3 toUfoForce = (Vector3)(-ufoToRabbid.normalized * 5.0f);
+                m_entityEngine.unityPhysicsAddForce(m_scene.m_flyingRabbid.m_bodyEntId, toUfoForce, Vector3.zero, ForceMode.VelocityChange);
             }
         }
 		else
