@@ -76,28 +76,28 @@ public class SpaceCannon : IEntityLogic
         if (m_isRotatingCannon)
         {
             // Set sound for moving
-            float distanceToRabbid = 1 - ToolBox.getPositionBetween(m_entityEngine.getDistanceBetweenEntities(m_entityId, m_scene.m_flyingRabbid.m_bodyEntId), 200, 800);
+            float loopVolume = 1 - ToolBox.getPositionBetween(m_entityEngine.getDistanceBetweenEntities(m_entityId, m_scene.m_flyingRabbid.m_bodyEntId), 200, 800);
             if (loopSound < 0)
             {
-                if (distanceToRabbid > 0)
+                if (loopVolume > 0)
                 {
-                    loopSound = Main.m_soundEngine.playSound(AudioStorage.get(HSound.CANNON_LOOP), distanceToRabbid * 0.7f, true);
+                    loopSound = Main.m_soundEngine.playSound(AudioStorage.get(HSound.CANNON_LOOP), loopVolume * 0.7f, true);
                 }
             }
             else
             {
                 if (!Options.pref_soundsOn)
                 {
-                    distanceToRabbid = 0;
+                    loopVolume = 0;
                 }
 
-                if (distanceToRabbid == 0)
+                if (loopVolume == 0)
                 {
                     Main.m_soundEngine.removeSound(loopSound);
                     loopSound = -1;
                 }
                 else
-                    Main.m_soundEngine.setSoundVolume(loopSound, distanceToRabbid);
+                    Main.m_soundEngine.setSoundVolume(loopSound, loopVolume);
             }
 
             // Rotation
