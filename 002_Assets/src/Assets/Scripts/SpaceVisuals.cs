@@ -25,16 +25,16 @@ public static class SpaceVisuals
 		s_spaceEntityId = m_entityEngine.addEntity(EntityType.Nebula, new Vector3(0f, 0f, 350f));
 		if (s_spaceEntityId >= 0)
 		{
-			GameObject gameObject = m_entityEngine.createEntityGameObject(s_spaceEntityId, prefab_space, 1f, true);
-			gameObject.transform.localScale = new Vector3(s_scale, s_scale, s_scale);
-			float num = 0f;
-			MeshFilter[] componentsInChildren = gameObject.GetComponentsInChildren<MeshFilter>();
-			foreach (MeshFilter meshFilter in componentsInChildren)
+			GameObject space = m_entityEngine.createEntityGameObject(s_spaceEntityId, prefab_space, 1f, true);
+			space.transform.localScale = new Vector3(s_scale, s_scale, s_scale);
+			float maxZ = 0f;
+			MeshFilter[] meshFilters = space.GetComponentsInChildren<MeshFilter>();
+			foreach (MeshFilter meshFilter in meshFilters)
 			{
-				if (meshFilter.GetComponent<Renderer>().bounds.max.z > num)
+				if (meshFilter.GetComponent<Renderer>().bounds.max.z > maxZ)
 				{
 					s_currentBounds = meshFilter.GetComponent<Renderer>().bounds;
-					num = meshFilter.GetComponent<Renderer>().bounds.max.z;
+					maxZ = meshFilter.GetComponent<Renderer>().bounds.max.z;
 				}
 			}
 		}
