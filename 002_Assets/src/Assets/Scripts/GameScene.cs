@@ -465,10 +465,10 @@ public class GameScene : IScene
 				
 				Mission missionData = new Mission();
 				
-				int returnId = Missions.activeMissions[0];
-				if(returnId >= 0)
+				int missionId = Missions.activeMissions[0];
+				if(missionId >= 0)
 				{
-					missionData = Missions.missions[returnId];
+					missionData = Missions.missions[missionId];
 				}
 				
 				Racing.stopRace();
