@@ -253,8 +253,8 @@ static class chipmunk {
         ucpBody bodyStruct2 = new ucpBody();
         chipmunk.ucpGetBodyValues(bodyId2, ref bodyStruct2);
 
-        Vector2 distance = bodyStruct2.p - bodyStruct1.p;
-        return distance;
+        Vector2 vectorBetween = bodyStruct2.p - bodyStruct1.p;
+        return vectorBetween;
     }
 
     public static Vector2 ucpGetPosition(int bodyId)
