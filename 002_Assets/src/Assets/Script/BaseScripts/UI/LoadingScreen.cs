@@ -78,8 +78,8 @@ public class LoadingScreen
 
         X = Screen_Width * 0.5f / 2;
         Y = (Screen_Height / 2) + Screen_Width * 2 * 2 / 100;
-        W = Screen_Width * 2 *(float)2 / 100;
-        H = Screen_Width * 2 * (float)2 / 100;
+        W = Screen_Width * 2 * 2 / 100;
+        H = Screen_Width * 2 * 2 / 100;
         LoadingValue = new Rect(X, Y, W, H);
        
         TextStyle = new GUIStyle();
